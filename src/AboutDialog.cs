@@ -98,7 +98,7 @@ namespace TelnoRia
     }
 
     private void bClose_Click (object sender, System.EventArgs e)
-    { Dispose(); }
+    { Close(); }
 
     /// <summary>
     /// Draws the one-pixel outline and the separator 30 pixels in from each side.

@@ -145,7 +145,10 @@ namespace TelnoRia
           j = ReadByte();
         while (j >= 0 && j <= 32);
         if (j < 0)
+        { // the last line: bb.pos on its last byte, as below
+          bb.pos--;
           break;
+        }
         bb.Append ((byte) j);
         // Remembers where the next line's level number begins so the stream can rewind to it if
         // the line is not a continuation.

@@ -292,11 +292,11 @@ namespace TelnoRia {
 					return;
 				} finally { if (sw != null) sw.Close(); }
 
-				// Dispose closes the dialog and ends the modal ShowDialog in the constructor.
-				Dispose();
+				// Close closes the dialog and ends the modal ShowDialog in the constructor.
+				Close();
 			} // save
 			else if (sender == bClose)
-				Dispose();
+				Close();
 			else if (sender == bHelp)
 				OnHelpRequested (null);
 		} // button_Click

@@ -333,11 +333,11 @@ namespace TelnoRia {
         // was.
         if(val != null)
           target.Text = val;
-        Dispose();
+        Close();
       } else if(src == bHelp) {
         _ = MessageBox.Show(this, owner.rt.help, owner.rt.def);
       } else if(src == bCanc)
-        Dispose();
+        Close();
     }
 
     internal string Value {

@@ -163,8 +163,8 @@ namespace TelnoRia {
 		string oldref = newChilds[selectedIdx].rfr;
 		string newref = toChoose[chEdit.chCs.SelectedIndex].id;
 		if (!oldref.Equals(newref)) {
-		    foreach (Record s in newChilds) {
-			if (s.rfr.Equals(newref)) {
+		    foreach (Record c in newChilds) {
+			if (c.rfr.Equals(newref)) {
 			    MessageBox.Show(this, X.AlreadyExistAsChild, X.Warning);
 			    return;
 			}

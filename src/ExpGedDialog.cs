@@ -294,9 +294,9 @@ namespace TelnoRia {
         if (success & hist) {
           rel.updateRecent(fileName);
         }
-        Dispose();
+        Close();
       } else if (btn == bCanc) {
-        Dispose();
+        Close();
       } else if (btn == bHelp) {
         OnHelpRequested(null);
       }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Drawing;
 using System.Windows.Forms;
 using TelnoRia.Properties;
+using Resources = TelnoRia.Properties.X;
 
 namespace TelnoRia {
   using static U;
@@ -243,10 +244,10 @@ namespace TelnoRia {
         // after the writer disposes it.
         new Thread(run).Start();
         progress.ShowDialog(rel);
-        Dispose();
+        Close();
       }
       else if(btn == bCanc) {
-        Dispose();
+        Close();
       }
       else if(btn == bHelp) {
         OnHelpRequested(null);
@@ -446,7 +447,7 @@ namespace TelnoRia {
         // Disposes the progress dialog only when it reports it still needs ending; this is also
         // what lets the modal call in button_Click return.
         if(CALL_SAFE(progress, delegate { return progress.needEnd(); })) {
-          CALL_SAFE(progress, delegate { progress.Dispose(); });
+          CALL_SAFE(progress, delegate { progress.Close(); });
         }
       }
     } //run

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using TelnoRia.Properties;
+using Resources = TelnoRia.Properties.X;
 
 using static TelnoRia.U;
 

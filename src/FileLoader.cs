@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using TelnoRia.Properties;
+using Resources = TelnoRia.Properties.X;
 
 namespace TelnoRia
 {
@@ -61,7 +62,7 @@ namespace TelnoRia
                 file = new FileInfo(f);
                 file.Attributes = FileAttributes.Temporary;
             } catch (Exception ex) {
-                U.CALL_SAFE(progress, delegate { progress.Dispose(); });
+                U.CALL_SAFE(progress, delegate { progress.Close(); });
                 U.CALL_SAFE((Control)rel, delegate { rel.showMess(string.Format(Resources.ErrLoadNetFile, ex.Message),
                     Resources.Error, MessageBoxButtons.OK); });
                 if (file != null) {
@@ -74,7 +75,7 @@ namespace TelnoRia
                 // The progress dialog is closed only when it reports that it still needs ending,
                 // so a cancelled or already disposed dialog is left alone.
                 if (U.CALL_SAFE(progress, delegate { return progress.needEnd(); }))
-                    U.CALL_SAFE(progress, delegate { progress.Dispose(); });
+                    U.CALL_SAFE(progress, delegate { progress.Close(); });
             }
         }
 

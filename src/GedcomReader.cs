@@ -130,7 +130,7 @@ namespace TelnoRia
       {
         if (CALL_SAFE(progress, () => progress.needEnd()))
         {
-          CALL_SAFE(progress, delegate() { progress.Dispose(); });
+          CALL_SAFE(progress, delegate() { progress.Close(); });
         }
         graph.Dispose();
       }

@@ -74,9 +74,9 @@ class MessBox : Form
     void button_Click(object sender, EventArgs e)
     {
         result = ((Button)sender).Text;
-        // Disposing ends ShowDialog in the constructor, so the caller reads result after
+        // Closing ends ShowDialog in the constructor, so the caller reads result after
         // construction.
-        Dispose();
+        Close();
     }
 }
 }

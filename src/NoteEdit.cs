@@ -122,7 +122,7 @@ class NoteEdit : Form
                 }
             }
         }
-        Dispose();
+        Close();
     }
 
     protected override void OnShown(EventArgs e)

@@ -93,7 +93,7 @@ namespace TelnoRia {
           // The dialog is closed before the file is loaded.
           Close();
           rel.openFile(rf.FileName, null, null);
-          Dispose();
+          Close();
         }
       } else if (sender==bOk) {
         string path=tfFile.Text.Trim();
@@ -121,9 +121,9 @@ namespace TelnoRia {
         }
         Close();
         rel.openFile(path, fileCopy==null?null:fileCopy.FullName, null);
-        Dispose();
+        Close();
       } else if (sender==bCanc)
-        Dispose();
+        Close();
     }
   }
 }

@@ -429,7 +429,7 @@ class Pedigree : Form {
             case VER: {
                     //--- spouses at the left
                     float x = ST.x - HGap / 2;
-                    int LEN = spous.Count;
+                    LEN = spous.Count;
                     for (int i = 0; i < LEN; i++) {
                         Struct spou = spous[i];
                         spou.y = ST.y;
@@ -470,7 +470,7 @@ class Pedigree : Form {
             case HOR: {
                     //--- spouses above
                     float y = ST.y - VGap / 2;
-                    int LEN = spous.Count;
+                    LEN = spous.Count;
                     for (int i = 0; i < LEN; i++) {
                         Struct spou = spous[i];
                         spou.x = ST.x;

@@ -214,7 +214,7 @@ namespace TelnoRia {
           // Output order: signature in code page 1252, two bytes of 5, header, then persons,
           // families and records, each block led by its count.
           os.Write(Encoding.GetEncoding(1252).GetBytes(
-                                                    "Relatives©B.Hartley-1998"));
+                                                    "Relatives©A.Pritator-1998"));
           os.Write((byte) 5);
           os.Write((byte) 5);
           // After a template change, the schema goes first in the copied header's records.
@@ -260,10 +260,10 @@ namespace TelnoRia {
           if (os != null) os.Close();
           Cursor = Cursors.Default;
         }
-        this.Dispose();
+        this.Close();
       }
       else if (src == bCanc) {
-        this.Dispose();
+        this.Close();
       }
       else if (src == bHelp)
         OnHelpRequested(null);

@@ -74,7 +74,7 @@ namespace TelnoRia
 
             U.Rectangle(hd, (int) x, (int) y, (int) (x + fullWidth), (int) (y + fullHeight));
             U.SelectObject(hd, U.GetStockObject(19));
-            U.SetDCPenColor(hd, (uint) 0xafafaf );
+            U.SetDCPenColor(hd, 0xafafaf );
 
             width = width / K;
             height = height / K;

@@ -141,7 +141,7 @@ namespace TelnoRia
             x += lbRes.PreferredWidth + 10;
             chRes = new ComboBox();
             chRes.DropDownStyle = ComboBoxStyle.DropDownList;
-            PrinterResolutionCollection prs = printerSettings.PrinterResolutions;
+            PrinterSettings.PrinterResolutionCollection prs = printerSettings.PrinterResolutions;
             resols = new List<PrinterResolution>();
             // j stays at -1 when the default resolution is not a Custom entry, and in that case
             // nothing is preselected.
@@ -446,13 +446,13 @@ namespace TelnoRia
                 pd.Print();
                 rel.Cursor = Cursors.Default;
                 Close();
-                Dispose();
+                Close();
                 return;
             }
             if (but == bCanc)
             {
                 Close();
-                Dispose();
+                Close();
                 return;
             }
             if (but == bHelp)
@@ -607,7 +607,7 @@ namespace TelnoRia
                     cbMono.Checked = true;
                 }
 
-                PrinterResolutionCollection prs = printerSettings.PrinterResolutions;
+                PrinterSettings.PrinterResolutionCollection prs = printerSettings.PrinterResolutions;
                 chRes.Items.Clear();
                 resols.Clear();
                 int i = 0, j = -1;

@@ -14,6 +14,7 @@ using System.Drawing.Printing;
 using System.Security.Policy;
 
 using TelnoRia.Properties;
+using Resources = TelnoRia.Properties.X;
 
 namespace TelnoRia {
 	public class Relatives : Form, IMessageFilter {
@@ -1305,8 +1306,8 @@ namespace TelnoRia {
 			try {
 				// dis = MBinaryReader(FileStream(if(fromCash == null) path else fromCash, FileMode.Open, FileAccess.Read))
 				dis = new MBinaryReader(new FileStream(fromCash == null ? path : fromCash, FileMode.Open, FileAccess.Read));
-				// var b = dis.ReadBytes(24) // check file signature
-				byte[] b = dis.ReadBytes(24);
+				// var b = dis.ReadBytes(25) // check file signature
+				byte[] b = dis.ReadBytes(25);
 				// if not Encoding.GetEncoding(1252).GetString(b).Equals(signature)
 				if (!Encoding.GetEncoding(1252).GetString(b).Equals("Relatives©A.Pritator-1998")) {
 					// MessageBox.Show(this, ..NotRelFile, ..Error, OK, Hand)
@@ -3998,8 +3999,8 @@ namespace TelnoRia {
 
 		// proc Relatives_DragDrop(sender; ^e: DragEventArgs)
 		private void Relatives_DragDrop(object sender, DragEventArgs e) {
-			// var s = ((e.Data.GetData("FileNameW") as Array) as string[])[0]
-			string s = ((e.Data.GetData("FileNameW") as Array) as string[])[0];
+			// var s = ((e.Data.GetData(DataFormats.FileDrop) as Array) as string[])[0]
+			string s = ((e.Data.GetData(DataFormats.FileDrop) as Array) as string[])[0];
 			// var ext = Path.GetExtension(s).ToLower
 			string ext = Path.GetExtension(s).ToLower();
 			// if ext == ".rel"
@@ -4026,8 +4027,8 @@ namespace TelnoRia {
 			bool ok = false;
 			// if e.AllowedEffect & DragDropEffects.Copy = DragDropEffects.Copy
 			if ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy) {
-				// var a = e.Data.GetData("FileName") as Array
-				Array a = e.Data.GetData("FileName") as Array;
+				// var a = e.Data.GetData(DataFormats.FileDrop) as Array
+				Array a = e.Data.GetData(DataFormats.FileDrop) as Array;
 				// if a != null && a.Length = 1 && a.GetValue[0] is string
 				if (a != null && a.Length == 1 && a.GetValue(0) is string) {
 					// var s = Path.GetExtension(a[0]).ToLower

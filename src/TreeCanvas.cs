@@ -8,7 +8,6 @@ using nint = System.IntPtr;
 
 namespace TelnoRia;
 
-using U = Utils;
 using System.Data;
 
 //--------------------------------------------------------------------------

@@ -46,7 +46,7 @@ namespace TelnoRia {
 			bClose.Click += bClose_Click;
 			StartPosition = FormStartPosition.CenterParent;
 		}
-		void bClose_Click(Object sender, EventArgs e) { Dispose(); }
+		void bClose_Click(Object sender, EventArgs e) { Close(); }
 		// сохранить предупреждения в файле
 		void bSaveWarn_Click(object sender, EventArgs e) {
 			// In mode 1 the button switches the dialog to mode 2 instead of saving.

@@ -1,0 +1,190 @@
+// Makes the template files of one language from its readable listing:
+//   MakeTemplates <lang-src/xx/templates.txt> <output folder>
+// It writes vals.bin, subs.bin and temps.bin in the layout that Relatives.fillStdTemplsBin and
+// readTemp read, through the program's own MBinaryWriter. Groups are copied in where they are
+// used, so subs.bin holds no lists (the single byte 00).
+//
+// Listing: two spaces of indentation per level; blank lines and lines starting with '#' are skipped.
+//   TAG MIN MAX TYPE EDIT LEN [ref=TAG] [vals=NAME] | label | definition | help
+//       MAX '*' = any number (65535), LEN '*' = unbounded (255, wrapped with CONT/CONC)
+//   - value       an inline value of the template above it
+//   @vals NAME    a shared value list; its values follow, indented
+//   @group NAME   a block of templates, indented; '+NAME' copies it in at that place
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using TelnoRia;
+
+class Tmpl {
+	public string tag, def, comment = "", help = "", rfr, vals;
+	public int min, max, type, edit, len, no;
+	public List<string> val = new List<string>();
+	public List<Tmpl> rts = new List<Tmpl>();
+}
+
+static class Program {
+	record Line(int ind, string text, int no);
+
+	static string file;
+	static Dictionary<string, List<string>> vals = new Dictionary<string, List<string>>();
+	static Dictionary<string, List<Line>> groups = new Dictionary<string, List<Line>>();
+
+	static int Main(string[] args) {
+		file = args[0];
+		try {
+			List<Tmpl> roots = parse(File.ReadAllLines(file));
+			Directory.CreateDirectory(args[1]);
+			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "vals.bin")))) {
+				w.Write(count(vals.Count, 255, "value lists"));
+				foreach (KeyValuePair<string, List<string>> kv in vals) {
+					w.WriteASCII(kv.Key);
+					w.Write(count(kv.Value.Count, 255, "values of " + kv.Key));
+					foreach (string s in kv.Value) utf(w, s);
+				}
+			}
+			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "subs.bin"))))
+				w.Write((byte) 0);
+			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "temps.bin")))) {
+				w.Write(count(roots.Count, 255, "top-level templates"));
+				foreach (Tmpl t in roots) write(w, t);
+			}
+			return 0;
+		} catch (Exception e) {
+			Console.Error.WriteLine(e is FormatException ? e.Message : file + ": error: " + e.Message);
+			return 1;
+		}
+	}
+
+	static List<Tmpl> parse(string[] lines) {
+		List<Line> top = new List<Line>(), cur = top;
+		List<string> vl = null;
+		for (int i = 0; i < lines.Length; i++) {
+			string raw = lines[i].TrimEnd(), text = raw.TrimStart();
+			if (text.Length == 0 || text[0] == '#') continue;
+			int ind = raw.Length - text.Length;
+			if (ind % 2 != 0 || raw[0] == '\t') throw err(i + 1, "indent by two spaces per level");
+			if (ind == 0) {
+				vl = null;
+				string[] w = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (w[0] == "@vals") vals.Add(w[1], vl = new List<string>());
+				else if (w[0] == "@group") groups.Add(w[1], cur = new List<Line>());
+				else (cur = top).Add(new Line(0, text, i + 1));
+			} else if (vl != null) vl.Add(text);
+			else cur.Add(new Line(cur == top ? ind : ind - 2, text, i + 1));
+		}
+		List<Line> all = new List<Line>();
+		expand(top, 0, all, new Stack<string>());
+
+		List<Tmpl> roots = new List<Tmpl>(), open = new List<Tmpl>();
+		foreach (Line l in all) {
+			int lev = l.ind / 2;
+			if (l.text.StartsWith("- ")) {
+				if (lev == 0 || lev > open.Count) throw err(l.no, "a value needs a template above it");
+				open[lev - 1].val.Add(l.text.Substring(2));
+				continue;
+			}
+			if (lev > open.Count) throw err(l.no, "indented too far");
+			open.RemoveRange(lev, open.Count - lev);
+			Tmpl t = template(l);
+			(lev == 0 ? roots : open[lev - 1].rts).Add(t);
+			open.Add(t);
+		}
+		HashSet<string> tops = new HashSet<string>();
+		foreach (Tmpl t in roots)
+			if (!tops.Add(t.tag)) throw err(t.no, "top-level " + t.tag + " twice");
+		foreach (Tmpl t in roots) check(t, tops);
+		return roots;
+	}
+
+	static void expand(List<Line> src, int baseInd, List<Line> dst, Stack<string> path) {
+		foreach (Line l in src) {
+			if (l.text[0] != '+') { dst.Add(l with { ind = baseInd + l.ind }); continue; }
+			string g = l.text.Substring(1);
+			if (!groups.ContainsKey(g)) throw err(l.no, "no @group " + g);
+			if (path.Contains(g)) throw err(l.no, "@group " + g + " includes itself");
+			path.Push(g);
+			expand(groups[g], baseInd + l.ind, dst, path);
+			path.Pop();
+		}
+	}
+
+	static Tmpl template(Line l) {
+		string[] p = l.text.Split('|');
+		string[] f = p[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (f.Length < 6) throw err(l.no, "TAG MIN MAX TYPE EDIT LEN expected");
+		Tmpl t = new Tmpl { no = l.no };
+		t.tag = ascii(f[0], l.no);
+		t.min = num(f[1], -128, 127, l.no);
+		t.max = f[2] == "*" ? 65535 : num(f[2], 0, 65535, l.no);
+		t.type = num(f[3], -2, 22, l.no);
+		t.edit = num(f[4], -128, 127, l.no);
+		t.len = f[5] == "*" ? 255 : num(f[5], 0, 254, l.no);
+		foreach (string o in f.Skip(6)) {
+			if (o.StartsWith("ref=")) t.rfr = ascii(o.Substring(4), l.no);
+			else if (o.StartsWith("vals=") && vals.ContainsKey(o.Substring(5))) t.vals = o.Substring(5);
+			else throw err(l.no, "unknown " + o);
+		}
+		t.def = p.Length > 1 ? p[1].Trim() : t.tag;
+		if (p.Length > 2) t.comment = p[2].Trim();
+		if (p.Length > 3) t.help = p[3].Trim();
+		return t;
+	}
+
+	static void check(Tmpl t, HashSet<string> tops) {
+		if (t.rfr != null && !tops.Contains(t.rfr)) throw err(t.no, "ref=" + t.rfr + " is not a top-level template");
+		if ((t.vals == null ? 0 : vals[t.vals].Count) + t.val.Count > 255) throw err(t.no, "over 255 values");
+		if (t.rts.Count > 65535) throw err(t.no, "over 65535 sub-templates");
+		foreach (Tmpl c in t.rts) check(c, tops);
+	}
+
+	static void write(MBinaryWriter w, Tmpl t) {
+		w.WriteASCII(t.tag);
+		w.Write((sbyte) t.min);
+		w.WriteUInt16LE((ushort) t.max);
+		w.Write((sbyte) t.type);
+		w.Write((byte) t.len);
+		w.Write((sbyte) t.edit);
+		utf(w, t.def);
+		utf(w, t.comment);
+		utf(w, t.help);
+		w.WriteASCII(t.rfr);
+		if (t.vals == null) w.Write((sbyte) 0);
+		else {
+			w.Write((sbyte) 1);
+			w.WriteASCII(t.vals);
+		}
+		w.Write((byte) t.val.Count);
+		foreach (string s in t.val) utf(w, s);
+		w.WriteUInt16LE((ushort) t.rts.Count);
+		foreach (Tmpl c in t.rts) write(w, c);
+	}
+
+	// ReadJavaUTF: a 2-byte length, then UTF-8
+	static void utf(MBinaryWriter w, string s) {
+		byte[] b = Encoding.UTF8.GetBytes(s);
+		if (b.Length > 65535) throw new Exception("text over 65535 bytes: " + s.Substring(0, 40));
+		w.WriteUInt16LE((ushort) b.Length);
+		w.Write(b);
+	}
+
+	static byte count(int n, int max, string what) {
+		if (n > max) throw new Exception("over " + max + " " + what);
+		return (byte) n;
+	}
+
+	static string ascii(string s, int no) {
+		if (s.Length > 255 || s.Any(c => c < '!' || c > '~')) throw err(no, "not a printable ASCII name: " + s);
+		return s;
+	}
+
+	static int num(string s, int lo, int hi, int no) {
+		if (!int.TryParse(s, out int n) || n < lo || n > hi) throw err(no, s + " is not in " + lo + ".." + hi);
+		return n;
+	}
+
+	static FormatException err(int no, string msg) {
+		return new FormatException(file + "(" + no + "): error: " + msg);
+	}
+}
