@@ -209,7 +209,6 @@ namespace TelnoRia {
       SolidBrush blue = new SolidBrush (Color.LightBlue);
       g.FillRectangle (blue, border);
       blue.Dispose ();
-      g.Dispose ();
     }
 
   }
