@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
@@ -16,7 +15,6 @@ namespace TelnoRia {
 		internal bool updated;
 		internal WebBrowser wb;
 		internal PhotoFrame pf;
-		TabPanel tp;
 		internal Record rec;
 		string[][] links;
 
@@ -28,7 +26,7 @@ namespace TelnoRia {
 			ShowInTaskbar = false;
 			Text = X.Info;
 			SuspendLayout();
-			tp = new TabPanel();
+			TabPanel tp = new TabPanel();
 			tp.Dock = DockStyle.Fill;
 			wb = new WebBrowser();
 			wb.Dock = DockStyle.Fill;
@@ -80,7 +78,6 @@ namespace TelnoRia {
 			rel.recAsHtml(sb, rec, false, false, null, rel.head.getVals("_MDIR"));
 			sb.Append("</body></html>");
 			wb.DocumentText = sb.ToString();
-			Console.Error.WriteLine("DEBUG-INFO-HTML: " + sb.ToString()); // DEBUG-HI remove
 			List<string[]> list = new List<string[]>();
 			rec.getLinks(rel.records, list);
 			links = list.Count == 0 ? null : list.ToArray();
@@ -90,7 +87,6 @@ namespace TelnoRia {
 		}
 
 		Record find(string id) {
-			if (id == null) return null;
 			if (rel.pers.ContainsKey(id)) return rel.pers[id];
 			if (rel.fams.ContainsKey(id)) return rel.fams[id];
 			if (rel.records.ContainsKey(id)) return rel.records[id];

@@ -7,7 +7,7 @@ using Xunit;
 namespace TelnoRia.Tests {
 	public class ResourcesTests {
 		// Keys that the code passes to string.Format, with the number of arguments its callers pass.
-		const string FORMAT_KEYS = "About=1 Change0=1 CharsetForFile=2 CharsetNotSupp=1 CharsetNotSupported=1 " +
+		const string FORMAT_KEYS = "About=1 AddTo0=1 Change0=1 CharsetForFile=2 CharsetNotSupp=1 CharsetNotSupported=1 " +
 			"ChildRefToNonExist=3 ChildRefToNotExistNotFound=2 ChildRefToNothing=2 ChildRefToNothingNotFound=1 " +
 			"ConfDefUndo=1 DirNotExistCreate=1 EmptyFamRemoved=2 ErrConfWrite=1 ErrExportGedcom=1 ErrGedcomFile=1 " +
 			"ErrInLine=2 ErrLoadNetFile=1 ErrorInSCHEMA=1 ErrorX=1 FamChildRefToNonExist=3 " +
@@ -18,7 +18,7 @@ namespace TelnoRia.Tests {
 			"HusbRefToNothing=2 HusbRefToNothingNotFound=1 LoadNetFile=1 MembersOfFam=1 MissSpouseAdded=2 " +
 			"NbrOfEmptyRemvd=1 Nbytes=1 NewTmplDef=1 NoHead=1 NotIdNorStdNorUser=1 NotNbrBegOfLine=1 NotStdNorUser=1 " +
 			"OBJESkipped=1 OLevNonStdFound=2 OneMemFamRemoved=2 PersAndFamsInBranch=3 PersByThems=1 PersIn1Fam=1 " +
-			"PersInFams=2 PersInFile=1 Persons2=1 RecordsReferTo=1 RefToNotExist=7 RefToNothing=5 SharRecWithoutID=2 " +
+			"PersInFams=2 PersInFile=1 Persons2=1 RecordsReferTo=1 Remove0=1 RefToNotExist=7 RefToNothing=5 SharRecWithoutID=2 " +
 			"SharedRecSameIdInClpbrd=3 SrchNoWhere=1 StdTagFoundNotInPlace=3 TemplFileErr=1 WarnFor=2 " +
 			"WifeRefToNonExist=3 WifeRefToNotExistNotFound=2 WifeRefToNothing=2 WifeRefToNothingNotFound=1 " +
 			"WrongFileVers=2 WrongTagToUser=2 YesReferers=1 ZeroLevTagToUser=2";

@@ -41,7 +41,7 @@ namespace TelnoRia.Tests {
 		public void EveryTemplateIsValidAndFoundAgainForItsRecord() {
 			load();
 			int n = 0;
-			void walk(Record par, RecTemplate t) {
+			void walk(Record par, RecTemplate t, string path) {
 				n++;
 				Assert.InRange(t.type, -2, 22);
 				Assert.True(t.rfr == null || Relatives.stdtempls.ContainsKey(t.rfr), t.tag + " ref=" + t.rfr);
@@ -49,14 +49,14 @@ namespace TelnoRia.Tests {
 				Assert.NotNull(t.comment);
 				Assert.NotNull(t.help);
 				Record r = new Record(par, par == null ? "X1" : null, t.tag, t.rfr == null ? null : "X1", null);
-				Assert.Same(t, r.tmpl);
+				Assert.True(r.tmpl == t, path + " gets another template");
 				if (t.rts != null)
 					for (int k = 0; k < t.rts.Length; k++) {
 						Assert.Equal(k, t.rts[k].pos);
-						walk(r, t.rts[k]);
+						walk(r, t.rts[k], path + "." + t.rts[k].tag);
 					}
 			}
-			foreach (RecTemplate t in Relatives.stdtempls.Values) walk(null, t);
+			foreach (RecTemplate t in Relatives.stdtempls.Values) walk(null, t, t.tag);
 			Assert.False(Relatives.tmplChgd);
 			Assert.Null(RecTemplate.Warnings);
 			Assert.True(n > 1000);

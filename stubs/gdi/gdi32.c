@@ -5,6 +5,7 @@
    DeleteObject and GetTextExtentPoint32W. The drawing is done by libgdiplus: under Mono the HDC
    that Graphics.GetHdc() returns is the GpGraphics itself, and Font.ToHfont() is the GpFont.
    Colours are COLORREF 0x00BBGGRR. */
+#include <math.h>
 #include <stdint.h>
 #include <stdlib.h>
 
@@ -21,6 +22,8 @@ int GdipSetRenderingOrigin(P g, int x, int y);
 int GdipCreateMatrix(P *m);
 int GdipSetMatrixElements(P m, float, float, float, float, float, float);
 int GdipSetWorldTransform(P g, P m);
+int GdipGetWorldTransform(P g, P m);
+int GdipGetMatrixElements(P m, float *e);
 int GdipResetWorldTransform(P g);
 int GdipMultiplyWorldTransform(P g, P m, int order);
 int GdipTranslateWorldTransform(P g, float dx, float dy, int order);
@@ -29,6 +32,7 @@ int GdipSaveGraphics(P g, unsigned *state);
 int GdipRestoreGraphics(P g, unsigned state);
 int GdipCreatePen1(unsigned argb, float width, int unit, P *pen);
 int GdipSetPenColor(P pen, unsigned argb);
+int GdipSetPenWidth(P pen, float width);
 int GdipCreateSolidFill(unsigned argb, P *brush);
 int GdipSetSolidFillColor(P brush, unsigned argb);
 int GdipDrawLineI(P g, P pen, int x1, int y1, int x2, int y2);
@@ -68,7 +72,7 @@ static DC *begin(P g)
 	int x, y;
 	released = GdipReleaseDC(g, g) == 0;	/* GetHdc left the Graphics busy: no drawing until released */
 	if (!pen) {
-		GdipCreatePen1(0xff000000u, 0, 0, &pen);	/* width 0: one device pixel at any scale */
+		GdipCreatePen1(0xff000000u, 1, 0, &pen);
 		GdipCreateSolidFill(0xffffffffu, &brush);
 		GdipCreateMatrix(&mtx);
 		P typo;
@@ -118,23 +122,24 @@ static int xorOn(DC *d)
 	return op;
 }
 
-static int penOn(DC *d)
+/* the selected pen: BLACK_PEN or DC_PEN, one device pixel wide at any scale like GDI's stock pens */
+static void penOn(DC *d)
 {
-	uintptr_t h = (uintptr_t)d->pen;
-	if (h == (uintptr_t)STOCK(8))	/* NULL_PEN */
-		return 0;
-	GdipSetPenColor(pen, d->rop == 10 || h == (uintptr_t)STOCK(6) ? 0xffffffffu :
-		h == (uintptr_t)STOCK(19) ? ARGB(d->penClr) : 0xff000000u);
-	return 1;
+	float e[6], s;
+	GdipGetWorldTransform(d->g, mtx);
+	GdipGetMatrixElements(mtx, e);
+	s = sqrtf(fabsf(e[0] * e[3] - e[1] * e[2]));
+	GdipSetPenWidth(pen, s > 0 ? 1 / s : 1);
+	GdipSetPenColor(pen, d->rop == 10 ? 0xffffffffu : d->pen == STOCK(19) ? ARGB(d->penClr) : 0xff000000u);
 }
 
+/* the selected brush: WHITE_BRUSH, NULL_BRUSH, DC_BRUSH or a CreateSolidBrush one */
 static int brushOn(DC *d)
 {
 	Obj *o = own(d->brush);
-	if (d->brush == STOCK(5) || d->rop == 10)	/* NULL_BRUSH; a white brush under NOTXOR changes nothing */
+	if (d->brush == STOCK(5) || d->rop == 10)	/* a white brush under NOTXOR changes nothing */
 		return 0;
-	GdipSetSolidFillColor(brush, o ? ARGB(o->clr) : d->brush == STOCK(18) ? ARGB(d->brushClr) :
-		d->brush == STOCK(4) ? 0xff000000u : 0xffffffffu);
+	GdipSetSolidFillColor(brush, o ? ARGB(o->clr) : d->brush == STOCK(18) ? ARGB(d->brushClr) : 0xffffffffu);
 	return 1;
 }
 
@@ -163,7 +168,7 @@ EXPORT P SelectObject(P hdc, P h)
 	DC *d = begin(hdc);
 	uintptr_t n = (uintptr_t)h - 0x1000;
 	Obj *o = own(h);
-	P *slot = n < 32 ? (n == 6 || n == 7 || n == 8 || n == 19 ? &d->pen : &d->brush) :
+	P *slot = n < 32 ? (n == 7 || n == 19 ? &d->pen : &d->brush) :
 		o && o->kind == 1 ? &d->brush : &d->font;
 	P old = *slot;
 	*slot = h;
@@ -252,8 +257,8 @@ EXPORT int LineTo(P hdc, int x, int y)
 {
 	DC *d = begin(hdc);
 	int op = d->rop == 10 ? xorOn(d) : -1;
-	if (penOn(d))
-		GdipDrawLineI(d->g, pen, d->x, d->y, x, y);
+	penOn(d);
+	GdipDrawLineI(d->g, pen, d->x, d->y, x, y);
 	if (op >= 0)
 		cairo_set_operator(((P *)d->g)[1], op);
 	d->x = x; d->y = y;
@@ -269,8 +274,8 @@ EXPORT int Rectangle(P hdc, int l, int t, int r, int b)
 	if (t > b) { int i = t; t = b; b = i; }
 	if (brushOn(d))
 		GdipFillRectangleI(d->g, brush, l, t, r - l + 1 - e, b - t + 1 - e);
-	if (penOn(d))
-		GdipDrawRectangleI(d->g, pen, l, t, r - l - e, b - t - e);
+	penOn(d);
+	GdipDrawRectangleI(d->g, pen, l, t, r - l - e, b - t - e);
 	if (op >= 0)
 		cairo_set_operator(((P *)d->g)[1], op);
 	end(d);
