@@ -62,10 +62,10 @@ namespace TelnoRia
 
 		private void btn_Click(object btn, EventArgs e)
 		{
-			// Hiding rather than closing keeps the form alive, so the caller can still read ok and
+			// Closing a modal form keeps it alive, so the caller can still read ok and
 			// chCs.
 			ok = (btn == bOk);
-			Visible = false;
+			Close();
 		} // btn_Click
 	} // class ChildEdit
 } // namespace TelnoRia

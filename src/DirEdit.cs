@@ -135,8 +135,8 @@ namespace TelnoRia
             {
                 dir = null;
             }
-            // Hiding a modal form ends ShowDialog.
-            Visible = false;
+            // Closing a modal form ends ShowDialog without disposing it.
+            Close();
         }
     }
 
@@ -227,7 +227,7 @@ namespace TelnoRia
                     red.sel = rec;
                     red.showRecData(rec);
                     red.changed = true;
-                    Visible = false;
+                    Close();
                 }
             }
             else if (sender == bHelp) // Help.
@@ -237,7 +237,7 @@ namespace TelnoRia
             }
             else if (sender == bCanc) // Cancel.
             {
-                Visible = false;
+                Close();
             }
         }
 

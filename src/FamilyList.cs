@@ -193,6 +193,7 @@ namespace TelnoRia
             // While the window is owned by rel it stays above rel. Clearing Owner lets rel cover
             // it.
             Owner = (cbOnTop.Checked) ? (Form)rel : null;
+            if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
         }
 
         internal void show (List<Family> fs, Person p)

@@ -44,7 +44,10 @@ namespace TelnoRia {
 			Controls.Add(cbOnTop);
 			ClientSize = new Size(420, 480);
 			ResumeLayout();
-			cbOnTop.CheckedChanged += (s, e) => Owner = cbOnTop.Checked ? this.rel : null;
+			cbOnTop.CheckedChanged += (s, e) => {
+				Owner = cbOnTop.Checked ? this.rel : null;
+				if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
+			};
 			// The images load only when the photo page is shown.
 			pf.VisibleChanged += (s, e) => { if (pf.Visible && !pf.updated) pf.show(links); };
 			// A link "#id" goes to that record.

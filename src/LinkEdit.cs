@@ -121,11 +121,11 @@ namespace TelnoRia {
     }
 
     private void btn_Click (object sender, EventArgs e) {
-      // Save hides the dialog only when edit () accepts the input; on a validation error the
+      // Save closes the dialog only when edit () accepts the input; on a validation error the
       // dialog stays open.
-      if (sender == bOk && edit ()) Visible = false;
+      if (sender == bOk && edit ()) Close();
       else if (sender == bHelp) OnHelpRequested (null);
-      else if (sender == bCanc) Visible = false;
+      else if (sender == bCanc) Close();
     }
 
     protected override void OnHelpRequested (HelpEventArgs ev) {

@@ -208,12 +208,12 @@ class MediaDirsEdit : Form
             output = new string[l];
             for (int i=0; i<l; i++)
                 output[i] = lstDirs.Items[i].ToString();
-            // Hiding ends the modal loop without disposing, so output stays readable.
-            Visible = false;
+            // Closing ends the modal loop without disposing, so output stays readable.
+            Close();
         }
         else if (src == bCanc)
         {
-            Visible = false;
+            Close();
         }
         else if (src == bHelp)
         {

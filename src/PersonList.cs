@@ -218,6 +218,7 @@ namespace TelnoRia {
     // Changing the "always on top" option.
     void cbOnTop_CheckedChanged(object sender, EventArgs e) {
       this.Owner = cbOnTop.Checked ? rel : null;
+      if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
     }
 
     // Processing of mouse rotation.

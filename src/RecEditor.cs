@@ -163,14 +163,19 @@ namespace TelnoRia {
 		}
 
 		// The selected persons join the new family: those in the top row as spouses, the rest as
-		// children. A single row is a couple when it is one man and one woman, else siblings.
-		bool fillFromSel() {
+		// children. A single row is siblings, or a couple when it is a man and a woman who are
+		// said to be one.
+		internal bool fillFromSel() {
 			List<Person> ps = rel.tc.sel;
 			int top = int.MaxValue;
 			foreach (Person p in ps) if (p.y0 < top) top = p.y0;
 			List<Person> pars = ps.FindAll(p => p.y0 < top + U.HEI);
 			if (pars.Count == ps.Count) {
-				if (ps.Count != 2 || ps[0].sex == ps[1].sex || ps[0].sex == 'U' || ps[1].sex == 'U') pars.Clear();
+				if (ps.Count == 2 && ps[0].sex != ps[1].sex && ps[0].sex != 'U' && ps[1].sex != 'U') {
+					string res = new MessBox(rel, X.HusbAndWife, X.Sibls, X.SiblOrHW, X.NewFamFromSel).result;
+					if (res == null || res == X.Cancel) return false;
+					if (res == X.Sibls) pars.Clear();
+				} else pars.Clear();
 			} else if (pars.Count > 2) {
 				MessageBox.Show(rel, X.TooManyPars, X.Error);
 				return false;
@@ -365,7 +370,7 @@ namespace TelnoRia {
 		}
 
 		// Message of the first rule rec0 breaks, or null.
-		string check() {
+		internal string check() {
 			if (rec0 is Person) {
 				if (rec0.recs == null) return X.RecIsEmpty;
 				if (rec0.get("NAME") == null && rec0.get("SEX") == null) return X.PerMustHave;

@@ -172,6 +172,7 @@ namespace TelnoRia
         {
             // An owned form stays above its owner, so clearing Owner is what ends "always on top".
             Owner = cbOnTop.Checked ? rel : null;
+            if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
         }
 
 

@@ -2799,13 +2799,13 @@ namespace TelnoRia {
 			if (saveDlg.ShowDialog() != DialogResult.OK) return false;
 			// filePath = saveDlg.FileName
 			filePath = saveDlg.FileName;
-			// fileDir = saveDlg.InitialDirectory
-			fileDir = saveDlg.InitialDirectory;
+			// fileDir = Path.GetDirectoryName(filePath)
+			fileDir = Path.GetDirectoryName(filePath);
 			// if not filePath.EndsWith(".rel") then filePath += ".rel"
 			if (!filePath.EndsWith(".rel")) filePath += ".rel";
 			//set file name correctly, even if it contained .rel as part of it
-			//fileName = filePath.Substring(filePath.LastIndexOf('\\') + 1)
-			fileName = filePath.Substring(filePath.LastIndexOf('\\') + 1);
+			//fileName = Path.GetFileName(filePath)
+			fileName = Path.GetFileName(filePath);
 			// fileExt = ".rel"
 			fileExt = ".rel";
 			// if saveFile(filePath) -> updateRecent(filePath); return true else return false
@@ -3664,7 +3664,7 @@ namespace TelnoRia {
 
 		// func infoFilePath(dir, id: string): string // null if the file would lie outside dir
 		private static string infoFilePath(string dir, string id) {
-			string baseDir = Path.GetFullPath(dir.Length == 0 ? "." : dir).TrimEnd('\\') + "\\";
+			string baseDir = Path.GetFullPath((dir.Length == 0 ? "." : dir) + "\\");
 			string path = Path.GetFullPath(dir + "\\" + id + ".html");
 			return path.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) ? path : null;
 		}

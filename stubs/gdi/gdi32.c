@@ -58,7 +58,7 @@ void cairo_set_operator(P cr, int op);
 
 /* CreateSolidBrush (kind 1) and CreateFont (kind 2) objects; any other handle is a GpFont */
 typedef struct Obj { struct Obj *next; int kind, h, esc, style; unsigned clr; WCHAR face[32]; P font; } Obj;
-static Obj *objs, sysFont = { 0, 2, 16 };
+static Obj *objs, sysFont = { .kind = 2, .h = 16 };	/* SYSTEM_FONT */
 
 /* state of one HDC; tag marks the Graphics so that a new one at a recycled address is seen */
 typedef struct DC { struct DC *next; P g, pen, brush, font; int tag, penClr, brushClr, x, y, align, rop, bk, mode; } DC;
