@@ -42,16 +42,17 @@ namespace TelnoRia
             // линия разрыва страниц
 
             float width, height;
+            RectangleF pa = PrintDialog.printableArea(ps);
             // In landscape the printable area's width and height are swapped.
             if (parent.pageSettings.Landscape)
             {
-                width = ps.PrintableArea.Height;
-                height = ps.PrintableArea.Width;
+                width = pa.Height;
+                height = pa.Width;
             }
             else
             {
-                width = ps.PrintableArea.Width;
-                height = ps.PrintableArea.Height;
+                width = pa.Width;
+                height = pa.Height;
             }
             
             float fullWidth = width * horPages;

@@ -397,6 +397,8 @@ namespace TelnoRia
                 this.Visible = false;
                 // Measures the real printable size in device pixels for the current page settings.
                 // This must happen before the scale and offsets are worked out.
+                try
+                {
                 Graphics g = printerSettings.CreateMeasurementGraphics(pageSettings);
                 g.PageUnit = GraphicsUnit.Pixel;
                 RectangleF rf = g.VisibleClipBounds;
@@ -407,6 +409,14 @@ namespace TelnoRia
                 mx = (int)(g.DpiX * 0.25f);                  // Horizontal margins
                 my = (int)(g.DpiY * 0.25f);                  // Vertical margins
                 g.Dispose();
+                }
+                catch (NotImplementedException)
+                {   // Mono has no measurement graphics; its printer page is measured in points
+                    RectangleF rf = printableArea(pageSettings);
+                    pw = (pageSettings.Landscape ? rf.Height : rf.Width) * 0.72f;
+                    ph = (pageSettings.Landscape ? rf.Width : rf.Height) * 0.72f;
+                    mx = my = 18;
+                }
                 maxHor = (int)chHor.Value;
                 maxVer = (int)chVer.Value;
                 // hAll is the total horizontal size across all sheets (page width times sheets
@@ -475,6 +485,8 @@ namespace TelnoRia
         unsafe void pd_PrintPage(object sender, PrintPageEventArgs ev)
         {
             Graphics g = ev.Graphics;
+            g.PageUnit = GraphicsUnit.Point;    // Mono's printer HDC draws in the page unit
+            g.ResetTransform();                 // and keeps the last sheet's transform
             IntPtr hdc = g.GetHdc();
             // The world transform set below only takes effect in advanced graphics mode, so the
             // mode must be set before SetWorldTransform.
@@ -499,7 +511,6 @@ namespace TelnoRia
             rel.paintTree(hdc, c, pers,
                 fams, false, U.pFONT, cbColor.Checked, 0, 0, 0, 0);
             g.ReleaseHdc();
-            g.Dispose();
             currHor++;
             // Once a row is finished, the code returns to the first column and moves up by one
             // page height. This brings the next strip of the tree down onto the sheet.
@@ -688,6 +699,13 @@ namespace TelnoRia
             can.Invalidate();
         }
 
+        // Mono leaves PrintableArea empty; the whole sheet stands in for it there.
+        internal static RectangleF printableArea(PageSettings ps)
+        {
+            RectangleF rf = ps.PrintableArea;
+            return rf.IsEmpty ? new RectangleF(0, 0, ps.PaperSize.Width, ps.PaperSize.Height) : rf;
+        }
+
         /// <summary>
         /// PrintableArea is given in hundredths of an inch. Units 0, 1 and 2 are inches, cm and mm,
         /// each rounded to one decimal place except mm. For example, a width of 800 gives 8 in,
@@ -695,7 +713,8 @@ namespace TelnoRia
         /// </summary>
         string getlbSizeText(PageSettings ps, int nX, int nY, int units, bool land)
         {
-            RectangleF rf = ps.PrintableArea;
+            RectangleF rf = printableArea(ps);
+            if (land) { int t = nX; nX = nY; nY = t; }  // sheets across lie along the sheet's height
             float wAll = 0;
             float hAll = 0;
             switch (units)

@@ -112,8 +112,7 @@ namespace TelnoRia {
 			button(pGrp, text, grp_Click).Tag = tag;
 		}
 
-		// Opens the dialog of template type t. Mono leaves the owner of a modal dialog that was closed
-		// by hiding it disabled, so the editor enables itself again.
+		// Opens the dialog of template type t.
 		void edit(int t, Record par, Record r, RecTemplate tmp) {
 			if (edits[t] == null) edits[t] = t switch {
 				1 => new Edit1(rel, this), 2 => new Edit2(rel, this), 3 => new Edit3(rel, this), 4 => new Edit4(rel, this),
@@ -124,7 +123,6 @@ namespace TelnoRia {
 				21 => new Edit21(rel, this), _ => new Edit22(rel, this)
 			};
 			edits[t].showRec(par, r, tmp);
-			Enabled = true;
 		}
 
 		// New person at tree point x, y (p == null), or a person to change.
@@ -277,10 +275,10 @@ namespace TelnoRia {
 			} else if (sender == bOk) {
 				if ((changed || isNew) && !apply()) return;
 				rec0 = null;
-				DialogResult = DialogResult.OK; // ends ShowDialog; hiding would leave rel disabled under Mono
+				Close();
 			} else if (sender == bCanc) {
 				rec0 = null;
-				DialogResult = DialogResult.Cancel;
+				Close();
 			}
 		}
 
@@ -297,7 +295,6 @@ namespace TelnoRia {
 				break;
 			case "_MDIR":
 				MediaDirsEdit md = new MediaDirsEdit(rel, this, rec0.getVals("_MDIR"));
-				Enabled = true;
 				if (md.output == null) return;
 				rec0.remove("_MDIR");
 				foreach (string d in md.output) rec0.add("_MDIR", null, d);

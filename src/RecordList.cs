@@ -352,7 +352,7 @@ namespace TelnoRia
                 int ind = oldInd >= 0 && !refmode ? oldInd : 0;
                 // If the old index is now past the end, for example after a delete, the item
                 // before it is selected. Example: with 5 items, old index 5 selects 4.
-                lstRecs.SelectedIndex = oldInd < lstRecs.Items.Count ? ind : ind - 1;
+                lstRecs.SelectedIndex = ind < lstRecs.Items.Count ? ind : ind - 1;
             }
             else rectree.Nodes.Clear();
             updated = true;

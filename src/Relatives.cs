@@ -3348,7 +3348,6 @@ namespace TelnoRia {
 						p.y0 += y; p.y1 += y;
 						// pers.Add(p.id, p)
 						pers.Add(p.id, p);
-						undoredo.add(2, p.Copy());
 						// if prs.Count > 1: tc.sel.Add(p) // select only many pasted
 						if (prs.Count > 1) {
 							tc.sel.Add(p);
@@ -3377,7 +3376,6 @@ namespace TelnoRia {
 						p.id = newId;
 						// fams.Add(p.id, p)
 						fams.Add(p.id, p);
-						undoredo.add(2, p.Copy());
 					}
 					// if famList.Visible	famList.updateList() else famList.updated = false
 					if (famList.Visible)	famList.updateList(); else famList.updated = false;
@@ -3427,7 +3425,6 @@ namespace TelnoRia {
 							// p.id = sr
 							p.id = sr;
 						}
-						undoredo.add(2, p.Copy());
 					}
 					// if recList != null: if recList.Visible recList.updateList() else recList.updated = false
 					if (recList != null) {if (recList.Visible) recList.updateList(); else recList.updated = false;}
@@ -3451,6 +3448,10 @@ namespace TelnoRia {
 				if (fms.Count > 0) {foreach (Family f in fms) {restoreRefs(f, old_new, clp.records);}}
 				// for r in rcs: restoreRefs(r, old_new)
 				if (rcs.Count > 0) {foreach (Record r in rcs) {restoreRefs(r, old_new, clp.records);}}
+				// undo keeps copies taken with the refs remapped, and only of records the paste added
+				foreach (Record r in prs) undoredo.add(2, r.Copy());
+				foreach (Record r in fms) undoredo.add(2, r.Copy());
+				foreach (Record r in rcs) if (records[r.id] == r) undoredo.add(2, r.Copy());
 				// undoredo.complete
 				undoredo.complete();
 				// miUnDo.Enabled = true
