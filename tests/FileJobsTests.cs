@@ -1,0 +1,146 @@
+using System;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace TelnoRia.Tests {
+	// File menu jobs through the code behind their dialogs (the dialogs only collect choices).
+	public class FileJobsTests {
+		// Olof + Anna with child Karin; Anna has a shared note and a photo link, Olof cites a source.
+		static Relatives Tree() {
+			Relatives rel = TestTree.Main();
+			rel.head = new Header(true);
+			string[][] ps = { new[] { "I1", "Anna /Berg/", "F", "FAMS" }, new[] { "I2", "Olof /Berg/", "M", "FAMS" },
+				new[] { "I3", "Karin /Berg/", "F", "FAMC" } };
+			for (int i = 0; i < 3; i++) {
+				Person p = new Person(ps[i][0], 100 + 80 * i, 100 + 100 * (i / 2));
+				p.add("NAME", null, ps[i][1]);
+				p.add("SEX", null, ps[i][2]);
+				p.add(ps[i][3], "F1", null);
+				rel.pers.Add(p.id, p);
+			}
+			rel.pers["I1"].add("NOTE", "N1", null);
+			rel.pers["I1"].add("OBJE", null, null).add("FILE", null, "anna.png");
+			rel.pers["I2"].add("SOUR", "S1", null);
+			Family f = new Family("F1");
+			f.add("HUSB", "I2", null);
+			f.add("WIFE", "I1", null);
+			f.add("CHIL", "I3", null);
+			rel.fams.Add("F1", f);
+			rel.records.Add("N1", new Record(null, "N1", "NOTE", null, "Anna was a teacher."));
+			Record s = new Record(null, "S1", "SOUR");
+			s.add("TITL", null, "Parish book");
+			rel.records.Add("S1", s);
+			System.Drawing.Graphics g = rel.tc.CreateGraphics();
+			foreach (Person p in rel.pers.Values) p.calc(g);
+			g.Dispose();
+			return rel;
+		}
+
+		static string TempDir() {
+			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+		}
+
+		// File › Open with an http:// address: FileLoader fetches the file, openFile reads the copy.
+		[Fact]
+		public void RelFromWebServerOpens() {
+			string dir = TempDir();
+			string rf = Path.Combine(dir, "tree.rel");
+			Assert.True(Tree().saveFile(rf));
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint) free.LocalEndpoint).Port;
+			free.Stop();
+			HttpListener http = new HttpListener();
+			http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			http.Start();
+			new Thread(() => {
+				HttpListenerContext c = http.GetContext();
+				byte[] b = File.ReadAllBytes(rf);
+				c.Response.ContentLength64 = b.Length;
+				c.Response.OutputStream.Write(b, 0, b.Length);
+				c.Response.Close();
+			}).Start();
+			try {
+				Relatives rel = TestTree.Main();
+				Uri url = new Uri("http://127.0.0.1:" + port + "/tree.rel");
+				FileInfo copy = new FileLoader(rel).load(url);
+				Assert.True(rel.openFile(url.ToString(), copy.FullName, null));
+				Assert.Equal(new[] { "I1", "I2", "I3" }, rel.pers.Keys);
+				Assert.Equal("tree.rel", rel.fileName);
+				Assert.Null(rel.fileExt); // File › Save asks for a local name
+			} finally {
+				http.Stop();
+				Directory.Delete(dir, true);
+			}
+		}
+
+		// File › Export › GEDCOM, range "Selected": the selected persons, their family and the
+		// records they point to, nobody else.
+		[Fact]
+		public void GedcomOfSelectionHoldsOnlyIt() {
+			Relatives rel = Tree();
+			rel.tc.sel.Add(rel.pers["I1"]);
+			rel.tc.sel.Add(rel.pers["I2"]);
+			ExpGedDialog d = (ExpGedDialog) FormatterServices.GetUninitializedObject(typeof(ExpGedDialog));
+			TestTree.set(d, "rel", rel);
+			string fn = Path.GetTempFileName();
+			try {
+				Assert.True((bool) TestTree.call(d, "writeGedcomSel", fn, null, "UTF-8"));
+				string[] tops = File.ReadAllLines(fn).Where(l => l.StartsWith("0 ")).ToArray();
+				Assert.Equal(new[] { "0 @I1@ INDI", "0 @I2@ INDI", "0 @F1@ FAM", "0 @N1@ NOTE Anna was a teacher.",
+					"0 @S1@ SOUR", "0 TRLR" }, tops.Skip(1));
+				Assert.DoesNotContain("@I3@", File.ReadAllText(fn));
+			} finally {
+				File.Delete(fn);
+			}
+		}
+
+		// File › Export › HTML, many files: a page per person, family and record, holding the
+		// note and the link.
+		[Fact]
+		public void HtmlInManyFilesWritesEveryPage() {
+			Relatives rel = Tree();
+			ExportHtml x = (ExportHtml) FormatterServices.GetUninitializedObject(typeof(ExportHtml));
+			string dir = TempDir();
+			TestTree.set(x, "rel", rel);
+			x.dirName = dir;
+			x.fileName = "tree";
+			x.encoding = "utf-8";
+			x.infoAll = true;
+			x.mdirs = rel.head.getVals("_MDIR");
+			x.progress = new Progress(rel);
+			x.progress.CreateControl();
+			try {
+				x.run();
+				string main = File.ReadAllText(Path.Combine(dir, "tree.html"));
+				Assert.Contains("tree_files/I3.html", main);
+				string[] pages = Directory.GetFiles(Path.Combine(dir, "tree_files")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+				Assert.Equal(new[] { "F1.html", "I1.html", "I2.html", "I3.html", "N1.html", "S1.html", "header.html", "style.css" }, pages);
+				string anna = File.ReadAllText(Path.Combine(dir, "tree_files", "I1.html"));
+				Assert.Contains("anna.png", anna);
+				Assert.Contains("N1.html", anna);
+				Assert.Contains("Anna was a teacher.", File.ReadAllText(Path.Combine(dir, "tree_files", "N1.html")));
+			} finally {
+				Directory.Delete(dir, true);
+			}
+		}
+
+		// File › Print: the print area of two landscape A4 sheets side by side.
+		[Fact]
+		public void PrintAreaOfLandscapeSheetsAcross() {
+			PrintDialog d = (PrintDialog) FormatterServices.GetUninitializedObject(typeof(PrintDialog));
+			PageSettings ps = new PageSettings();
+			ps.PaperSize = new PaperSize("A4", 827, 1169);
+			ps.Landscape = true;
+			if (!ps.PrintableArea.IsEmpty) return; // a real printer's margins: no fixed answer
+			Assert.Equal(Properties.X.PrnArea2 + " 23.4 × 8.3", TestTree.call(d, "getlbSizeText", ps, 2, 1, 0, true));
+		}
+	}
+}
