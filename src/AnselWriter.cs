@@ -52,7 +52,7 @@ namespace TelnoRia {
 			pcBytes = bs.ToArray();
 			pcChars = cs.ToString().ToCharArray();
 			for (int i = 0; i < pcChars.Length; i++)
-				if (!uniToAns.ContainsKey(pcChars[i])) uniToAns.Add(pcChars[i], pcBytes[i]);
+				uniToAns.Add(pcChars[i], pcBytes[i]);
 		}
 
 		internal AnselWriter(string path) : base(path, FileMode.Create, FileAccess.Write) {}

@@ -412,9 +412,8 @@ namespace TelnoRia {
         List<Person> plst = new List<Person>(sel.persons.Values);
         plst.Sort(new PersonCompare(2));
         // Shifts every exported person so the selection's top-left corner lands at (100, 100). For
-        // example, xMin 340 gives xshift 240, and a person at xC 400 is written at 160. This
-        // changes the live Person objects, so their in-memory positions stay shifted after the
-        // export.
+        // example, xMin 340 gives xshift 240, and a person at xC 400 is written at 160. The
+        // persons are the selection's copies, so the tree itself does not move.
         int xshift = sel.xMin - 100, yshift = sel.yMin - 100;
         foreach (Person p in plst) {
           p.xC -= xshift;

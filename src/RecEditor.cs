@@ -405,38 +405,19 @@ namespace TelnoRia {
 				ur.add(1, rel.head);
 				rel.head = (Header)rec0;
 				rel.head.update(rel.tc);
-			} else if (!(rec0 is Person || rec0 is Family)) {
-				if (rel.records.ContainsKey(rec0.id)) {
-					ur.add(1, rel.records[rec0.id]);
-					rel.records[rec0.id] = rec0;
-				} else {
-					rel.records.Add(rec0.id, rec0);
-					ur.add(2, rec0.Copy());
-				}
-			}
+			} else if (!(rec0 is Person || rec0 is Family)) put(rel.records, stamp(rec0));
 			Graphics g = rel.tc.CreateGraphics();
 			foreach (Record r in clones.Values) {
+				stamp(r);
 				if (r is Person) {
 					Person p = (Person)r;
 					p.update(15);
 					p.calc(g);
-					if (rel.pers.ContainsKey(p.id)) {
-						ur.add(1, rel.pers[p.id]);
-						rel.pers[p.id] = p;
-					} else {
-						rel.pers.Add(p.id, p);
-						ur.add(2, p.Copy());
-					}
+					put(rel.pers, p);
 				} else {
 					Family f = (Family)r;
 					f.update();
-					if (rel.fams.ContainsKey(f.id)) {
-						ur.add(1, rel.fams[f.id]);
-						rel.fams[f.id] = f;
-					} else {
-						rel.fams.Add(f.id, f);
-						ur.add(2, f.Copy());
-					}
+					put(rel.fams, f);
 				}
 			}
 			g.Dispose();
@@ -448,6 +429,27 @@ namespace TelnoRia {
 			rel.tc.calcSize();
 			rel.tc.Invalidate();
 			return true;
+		}
+
+		// The change stamp that Settings asks for: CHAN.DATE (U.CHAN_STAMP 1), with its TIME (2).
+		static Record stamp(Record r) {
+			if (U.CHAN_STAMP == 0) return r;
+			Record c = r.get("CHAN") ?? r.add("CHAN", null, null);
+			Record d = c.get("DATE") ?? c.add("DATE", null, null);
+			d.val = U.GET_DATE();
+			if (U.CHAN_STAMP == 2) (d.get("TIME") ?? d.add("TIME", null, null)).val = U.GET_TIME();
+			return r;
+		}
+
+		// r in place of the record of its id (the old one kept for undo), or added.
+		void put<T>(Dictionary<string, T> d, T r) where T : Record {
+			if (d.ContainsKey(r.id)) {
+				rel.undoredo.add(1, d[r.id]);
+				d[r.id] = r;
+			} else {
+				d.Add(r.id, r);
+				rel.undoredo.add(2, r.Copy());
+			}
 		}
 
 		// Closing the window with changes asks whether to keep them.

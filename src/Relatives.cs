@@ -3738,6 +3738,8 @@ namespace TelnoRia {
 				}
 				// sb.Append("</u></b></p>\r\n")
 				sb.Append("</u></b></p>\r\n");
+				// a record's own text (a NOTE's) follows its title
+				if (n == RECORD && rec.val != null) sb.Append("<p>").Append(U.HtmlClean(rec.val)).Append("</p>\r\n");
 				// if rec.recs != null
 				if (rec.recs != null) {
 					// if asTree

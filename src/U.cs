@@ -52,9 +52,9 @@ namespace TelnoRia {
     // ---- settings (Relatives.ini overrides them at start) ----
     internal static string LANG="en";
     internal static string EXEDIR;
-    // Per-user folder of Relatives.ini and Recent.txt; ConfigEdit creates it when missing.
-    internal static readonly string APPDATADIR=Path.Combine(Environment.GetFolderPath(
-      Environment.SpecialFolder.ApplicationData), "Relatives")+Path.DirectorySeparatorChar;
+    // Per-user folder of Relatives.ini and Recent.txt, made at start so that Recent.txt can be written.
+    internal static readonly string APPDATADIR=Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(
+      Environment.SpecialFolder.ApplicationData), "Relatives")).FullName+Path.DirectorySeparatorChar;
     internal const int UNDO_DEF=16;
     internal static int UNDO_LEV=UNDO_DEF;
     internal static readonly Color DEF_BG_CLR=Color.FromArgb(0xC8, 0xA0, 0x78);   // brown

@@ -8,7 +8,7 @@ namespace TelnoRia.Tests {
 	// The Edit menu's jobs and the mouse on the canvas, on a small tree, through the handlers the
 	// menus and the canvas call.
 	public class EditJobsTests {
-		static Person person(Relatives rel, string id, string name, int x, int y) {
+		internal static Person person(Relatives rel, string id, string name, int x, int y) {
 			Person p = new Person(id, x, y);
 			p.add("NAME", null, name);
 			p.update(1);
@@ -32,11 +32,11 @@ namespace TelnoRia.Tests {
 			return rel;
 		}
 
-		static object get(object o, string field) {
+		internal static object get(object o, string field) {
 			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
-		static void menu(Relatives rel, string handler, string item) {
+		internal static void menu(Relatives rel, string handler, string item) {
 			TestTree.call(rel, handler, get(rel, item), null);
 		}
 

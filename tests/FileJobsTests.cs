@@ -47,7 +47,8 @@ namespace TelnoRia.Tests {
 			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 		}
 
-		// File › Open with an http:// address: FileLoader fetches the file, openFile reads the copy.
+		// File › Open with an http:// address: FileLoader fetches the file (its run(), without the
+		// modal progress window of load()), openFile reads the copy.
 		[Fact]
 		public void RelFromWebServerOpens() {
 			string dir = TempDir();
@@ -70,8 +71,9 @@ namespace TelnoRia.Tests {
 			try {
 				Relatives rel = TestTree.Main();
 				Uri url = new Uri("http://127.0.0.1:" + port + "/tree.rel");
-				FileInfo copy = new FileLoader(rel).load(url);
-				Assert.True(rel.openFile(url.ToString(), copy.FullName, null));
+				FileLoader fl = new FileLoader(rel) { url = url, progress = new Progress(rel) };
+				TestTree.call(fl, "run");
+				Assert.True(rel.openFile(url.ToString(), fl.file.FullName, null));
 				Assert.Equal(new[] { "I1", "I2", "I3" }, rel.pers.Keys);
 				Assert.Equal("tree.rel", rel.fileName);
 				Assert.Null(rel.fileExt); // File › Save asks for a local name
@@ -116,12 +118,13 @@ namespace TelnoRia.Tests {
 			x.infoAll = true;
 			x.mdirs = rel.head.getVals("_MDIR");
 			x.progress = new Progress(rel);
-			x.progress.CreateControl();
+			Assert.NotEqual(IntPtr.Zero, x.progress.Handle); // run() waits for it
 			try {
 				x.run();
 				string main = File.ReadAllText(Path.Combine(dir, "tree.html"));
 				Assert.Contains("tree_files/I3.html", main);
-				string[] pages = Directory.GetFiles(Path.Combine(dir, "tree_files")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+				Assert.Contains("Anna was a teacher.", main);
+				string[] pages = Directory.GetFiles(Path.Combine(dir, "tree_files")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
 				Assert.Equal(new[] { "F1.html", "I1.html", "I2.html", "I3.html", "N1.html", "S1.html", "header.html", "style.css" }, pages);
 				string anna = File.ReadAllText(Path.Combine(dir, "tree_files", "I1.html"));
 				Assert.Contains("anna.png", anna);

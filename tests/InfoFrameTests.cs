@@ -1,26 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Text;
-using System.Windows.Forms;
 using Xunit;
 
 namespace TelnoRia.Tests {
-	// The info window on a tree built in memory. A real Relatives cannot start here (it looks for
-	// lang/ beside the test host), so the main window is a Form whose Relatives constructor is
-	// skipped, holding the tree.
+	// The info window on a tree built in memory.
 	public class InfoFrameTests {
 		static Relatives tree(string img) {
-			RecTemplate.clear();
-			Relatives.fillStdTemplsBin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lang", "en"));
-			Relatives rel = (Relatives) FormatterServices.GetUninitializedObject(typeof(Relatives));
-			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(rel, null);
+			Relatives rel = TestTree.Main();
 			rel.head = new Header(true);
-			rel.pers = new Dictionary<string, Person>();
-			rel.fams = new Dictionary<string, Family>();
-			rel.records = new Dictionary<string, Record>();
 			rel.pers.Add("I1", person("I1", img));
 			return rel;
 		}

@@ -5,12 +5,18 @@ namespace TelnoRia.Tests {
 	// The record editor's work without its modal window: begin() is what show() does before
 	// ShowDialog, the changes are made as its dialogs make them, and apply() is its OK.
 	public class RecEditorTests {
+		// check() first: apply() shows a broken rule in a message box, which would block.
+		static void apply(RecEditor red) {
+			Assert.Null(red.check());
+			Assert.True(red.apply());
+		}
+
 		static Person person(Relatives rel, string name, string sex, int x, int y) {
 			RecEditor red = rel.recEdit;
 			red.begin(new Person(rel.getNewId("P"), x, y), true, false);
 			red.rec0.add("NAME", null, name);
 			red.rec0.add("SEX", null, sex);
-			Assert.True(red.apply());
+			apply(red);
 			return rel.pers[red.rec0.id];
 		}
 
@@ -22,7 +28,7 @@ namespace TelnoRia.Tests {
 			Assert.Equal(X.RecIsEmpty, red.check());
 			red.rec0.add("NAME", null, "John /Smith/");
 			red.rec0.add("BIRT", null, null).add("DATE", null, "12 MAR 1900");
-			Assert.True(red.apply());
+			apply(red);
 			Person p = rel.pers["P1"];
 			Assert.Equal(300, p.xC);
 			Assert.Equal(200, p.y0);
@@ -42,13 +48,29 @@ namespace TelnoRia.Tests {
 			RecEditor red = rel.recEdit;
 			red.begin(p.Copy(), false, false);
 			red.rec0.get("NAME").val = "Jonathan /Smith/";
-			Assert.True(red.apply());
+			apply(red);
 			Assert.Equal("Jonathan", rel.pers["P1"].name);
 			Assert.Equal("John", p.name); // the original is kept for undo
 			rel.undoredo.undo();
 			Assert.Same(p, rel.pers["P1"]);
 			rel.undoredo.redo();
 			Assert.Equal("Jonathan", rel.pers["P1"].name);
+		}
+
+		// The change stamp of Settings: the date only (1), the date and time (2).
+		[Fact]
+		public void ChangeStampFollowsTheSetting() {
+			Relatives rel = TestTree.Main();
+			try {
+				U.CHAN_STAMP = 1;
+				Person p = person(rel, "John /Smith/", "M", 100, 100);
+				Assert.Equal(U.GET_DATE(), p.get("CHAN", "DATE").val);
+				Assert.Null(p.get("CHAN", "DATE", "TIME"));
+				U.CHAN_STAMP = 2;
+				Assert.NotNull(person(rel, "Ann /Smith/", "F", 200, 100).get("CHAN", "DATE", "TIME"));
+			} finally {
+				U.CHAN_STAMP = 0;
+			}
 		}
 
 		[Fact]
@@ -61,7 +83,7 @@ namespace TelnoRia.Tests {
 			RecEditor red = rel.recEdit;
 			red.begin(new Family(rel.getNewId("F")), true, true);
 			Assert.True(red.fillFromSel());
-			Assert.True(red.apply());
+			apply(red);
 			Family f = rel.fams["F1"];
 			Assert.Equal(new[] { "P1", "P2", "P3" }, new[] { f.getRef("HUSB"), f.getRef("WIFE"), f.getRef("CHIL") });
 			Assert.Equal("F1", rel.pers["P2"].getRef("FAMS"));
@@ -81,13 +103,13 @@ namespace TelnoRia.Tests {
 			RecEditor red = rel.recEdit;
 			red.begin(rel.head.Copy(), false, false);
 			red.rec0.add("COPR", null, "J. Smith");
-			Assert.True(red.apply());
+			apply(red);
 			Assert.Equal("J. Smith", rel.head.getVal("COPR"));
 			red.begin(new Record(null, rel.getNewId("NOTE"), "NOTE"), true, false);
 			red.rec0.add("CHAN", null, null).add("DATE", null, "1 JAN 2000");
 			Assert.Equal(X.RecMustHave, red.check());
 			red.rec0.val = "From Kent";
-			Assert.True(red.apply());
+			apply(red);
 			Assert.Equal("From Kent", rel.records["NOTE1"].val);
 			rel.undoredo.undo();
 			Assert.Empty(rel.records);
@@ -113,10 +135,11 @@ namespace TelnoRia.Tests {
 			rel.tc.sel.AddRange(rel.pers.Values);
 			red.begin(new Family(rel.getNewId("F")), true, true);
 			Assert.True(red.fillFromSel());
-			Assert.True(red.apply());
+			apply(red);
 			// A husband alone in his family may become a woman, and so its wife; not of unknown sex.
 			red.begin(rel.pers["P1"].Copy(), false, false);
 			Assert.False(red.canChngSex(red, red.rec0, "U"));
+			Assert.True(red.canChngSex(red, red.rec0, "F")); // else a message box
 			red.scPSex.rbF.Checked = true;
 			Assert.Equal("F", red.rec0.getVal("SEX"));
 			Assert.Equal("P1", red.clones["F1"].getRef("WIFE"));

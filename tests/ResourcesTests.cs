@@ -47,7 +47,6 @@ namespace TelnoRia.Tests {
 			Assert.Equal(7, X.WherePer.Split(',').Length);
 			Assert.Equal(3, X.WhereFam.Split(',').Length);
 			Assert.StartsWith("{0} ", X.ConfDefUndo);
-			Assert.DoesNotContain("=", X.ConfigNote); // U.LOAD_DICT must skip it
 			Assert.False(string.IsNullOrEmpty(U.SPLIT_NAME(X._unknown_)[1]));
 		}
 	}

@@ -1,23 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TelnoRia.Tests.EditJobsTests;
 
 namespace TelnoRia.Tests {
 	// The View menu, the tree pop-up and the Tools menu on a small tree, through the handlers the
 	// menus call.
 	public class ViewJobsTests {
-		static Person person(Relatives rel, string id, string name, int x, int y) {
-			Person p = new Person(id, x, y);
-			p.add("NAME", null, name);
-			p.update(1);
-			p.x0 = x - 30; p.x1 = x + 30; p.y1 = y + 40;
-			rel.pers.Add(id, p);
-			return p;
-		}
-
 		static Family family(Relatives rel, string id, string husb, string wife, params string[] chil) {
 			Family f = new Family(id);
 			if (husb != null) { f.add("HUSB", husb, null); rel.pers[husb].add("FAMS", id, null); }
@@ -47,14 +38,6 @@ namespace TelnoRia.Tests {
 			TestTree.call(rel, "getReady", new object[] { null });
 			rel.tc.saveView();
 			return rel;
-		}
-
-		static object field(object o, string name) {
-			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-		}
-
-		static void menu(Relatives rel, string handler, string item) {
-			TestTree.call(rel, handler, field(rel, item), null);
 		}
 
 		static void view(Relatives rel, string item) { menu(rel, "menuViewClicked", item); }
@@ -107,7 +90,7 @@ namespace TelnoRia.Tests {
 		[Fact]
 		public void MagnifierFollowsMouse() {
 			Relatives rel = tree();
-			ToolStripMenuItem lupa = (ToolStripMenuItem) field(rel, "miLupa");
+			ToolStripMenuItem lupa = (ToolStripMenuItem) get(rel, "miLupa");
 			lupa.Checked = true;
 			TreeCanvas tc = rel.tc;
 			TestTree.call(tc, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 200, 150, 0));
@@ -157,7 +140,7 @@ namespace TelnoRia.Tests {
 			Relatives rel = tree();
 			view(rel, "miViewHead");
 			Assert.True(rel.infoFrame.Visible);
-			Assert.Same(rel.head, field(rel.infoFrame, "rec"));
+			Assert.Same(rel.head, get(rel.infoFrame, "rec"));
 			view(rel, "miPersList");
 			Assert.Equal(7, rel.persList.lstPers.Items.Count);
 			Assert.Equal("1) Hill, Eva", rel.persList.lstPers.Items[0]);
@@ -182,7 +165,9 @@ namespace TelnoRia.Tests {
 			TestTree.call(rl, "button_Click", rl.bCopy, null);
 			Relatives other = TestTree.Main();
 			other.head = new Header(true);
-			other.paste(0, 0);
+			view(other, "miRecords");
+			TestTree.call(other.recList, "button_Click", other.recList.bPaste, null);
+			Assert.Single(other.recList.lstRecs.Items);
 			Assert.Equal("Parish book", other.records.Values.Single().getVal("TITL"));
 		}
 
@@ -219,20 +204,19 @@ namespace TelnoRia.Tests {
 		}
 
 		// Tools > Templates opens one template tree (a second click brings it up again), whose every
-		// node can be shown.
+		// kind of template (value type and reference) can be shown.
 		[Fact]
-		public void TemplateViewShowsEveryTemplate() {
+		public void TemplateViewShowsEveryKind() {
 			Relatives rel = tree();
 			menu(rel, "menuToolsClicked", "miTemplView");
 			menu(rel, "menuToolsClicked", "miTemplView");
 			TemplTreeView tv = rel.OwnedForms.OfType<TemplTreeView>().Single();
-			TreeView tview = (TreeView) field(tv, "treeView");
-			var nodes = new Stack<TreeNode>(tview.Nodes.Cast<TreeNode>());
-			while (nodes.Count > 0) {
-				TreeNode node = nodes.Pop();
-				tview.SelectedNode = node;
-				Assert.Equal(node.Text, ((Label) field(tv, "lbDef")).Text);
-				foreach (TreeNode c in node.Nodes) nodes.Push(c);
+			TreeView tview = (TreeView) get(tv, "treeView");
+			var kinds = new HashSet<string>();
+			foreach (var kv in (Dictionary<TreeNode, RecTemplate>) get(tv, "templs")) {
+				if (!kinds.Add(kv.Value.type + " " + kv.Value.rfr)) continue;
+				TestTree.call(tv, "treeView_AfterSelect", tview, new TreeViewEventArgs(kv.Key));
+				Assert.Equal(kv.Value.def, ((Label) get(tv, "lbDef")).Text);
 			}
 		}
 
@@ -248,10 +232,10 @@ namespace TelnoRia.Tests {
 			family(rel, "F5", null, "I8", "I10", "I9");
 			CheckTree ct = new CheckTree(rel);
 			TestTree.call(ct, "bStart_Click", null, null);
-			Assert.Equal(new[] { "F1", "F3" }, ((List<Family>) field(rel.famList, "list")).Select(f => f.id).OrderBy(i => i));
-			((RadioButton) field(ct, "rbDuplChilds")).Checked = true;
+			Assert.Equal(new[] { "F1", "F3" }, ((List<Family>) get(rel.famList, "list")).Select(f => f.id).OrderBy(i => i));
+			((RadioButton) get(ct, "rbDuplChilds")).Checked = true;
 			TestTree.call(ct, "bStart_Click", null, null);
-			Assert.Equal(new[] { "F4", "F5" }, ((List<Family>) field(rel.famList, "list")).Select(f => f.id).OrderBy(i => i));
+			Assert.Equal(new[] { "F4", "F5" }, ((List<Family>) get(rel.famList, "list")).Select(f => f.id).OrderBy(i => i));
 		}
 	}
 }

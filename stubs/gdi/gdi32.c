@@ -52,7 +52,6 @@ int GdipMeasureString(P g, const WCHAR *s, int n, P font, const RectF *r, P fmt,
 int cairo_get_operator(P cr);
 void cairo_set_operator(P cr, int op);
 
-#define EXPORT __attribute__((visibility("default")))
 #define STOCK(n) ((P)(uintptr_t)(0x1000 + (n)))
 #define ARGB(c) (0xff000000u | ((c) & 0xff) << 16 | ((c) & 0xff00) | ((c) >> 16 & 0xff))
 
@@ -158,12 +157,12 @@ static P fontOf(DC *d)
 	return o->font;
 }
 
-EXPORT P GetStockObject(int i)
+P GetStockObject(int i)
 {
 	return STOCK(i);
 }
 
-EXPORT P SelectObject(P hdc, P h)
+P SelectObject(P hdc, P h)
 {
 	DC *d = begin(hdc);
 	uintptr_t n = (uintptr_t)h - 0x1000;
@@ -176,7 +175,7 @@ EXPORT P SelectObject(P hdc, P h)
 	return old;
 }
 
-EXPORT P CreateSolidBrush(int clr)
+P CreateSolidBrush(int clr)
 {
 	Obj *o = calloc(1, sizeof *o);
 	o->kind = 1; o->clr = clr;
@@ -184,7 +183,7 @@ EXPORT P CreateSolidBrush(int clr)
 	return o;
 }
 
-EXPORT P CreateFontW(int h, int w, int esc, int orient, int weight, unsigned italic, unsigned underline,
+P CreateFontW(int h, int w, int esc, int orient, int weight, unsigned italic, unsigned underline,
 	unsigned strikeOut, unsigned charSet, unsigned outPrec, unsigned clipPrec, unsigned quality,
 	unsigned pitch, const WCHAR *face)
 {
@@ -198,7 +197,7 @@ EXPORT P CreateFontW(int h, int w, int esc, int orient, int weight, unsigned ita
 	return o;
 }
 
-EXPORT int DeleteObject(P h)
+int DeleteObject(P h)
 {
 	Obj **p, *o;
 	for (p = &objs; *p && *p != h; p = &(*p)->next);
@@ -211,7 +210,7 @@ EXPORT int DeleteObject(P h)
 	return 1;
 }
 
-#define SETTER(name, field) EXPORT int name(P hdc, int v) \
+#define SETTER(name, field) int name(P hdc, int v) \
 	{ DC *d = begin(hdc); int old = d->field; d->field = v; end(d); return old; }
 SETTER(SetDCPenColor, penClr)
 SETTER(SetDCBrushColor, brushClr)
@@ -220,7 +219,7 @@ SETTER(SetROP2, rop)
 SETTER(SetTextAlign, align)
 SETTER(SetBkMode, bk)
 
-EXPORT int SetWorldTransform(P hdc, const XFORM *x)
+int SetWorldTransform(P hdc, const XFORM *x)
 {
 	DC *d = begin(hdc);
 	GdipSetMatrixElements(mtx, x->m11, x->m12, x->m21, x->m22, x->dx, x->dy);
@@ -229,7 +228,7 @@ EXPORT int SetWorldTransform(P hdc, const XFORM *x)
 	return 1;
 }
 
-EXPORT int ModifyWorldTransform(P hdc, const XFORM *x, int mode)
+int ModifyWorldTransform(P hdc, const XFORM *x, int mode)
 {
 	DC *d = begin(hdc);
 	if (mode == 1)	/* MWT_IDENTITY */
@@ -242,7 +241,7 @@ EXPORT int ModifyWorldTransform(P hdc, const XFORM *x, int mode)
 	return 1;
 }
 
-EXPORT int MoveToEx(P hdc, int x, int y, int *old)
+int MoveToEx(P hdc, int x, int y, int *old)
 {
 	DC *d = begin(hdc);
 	if (old) {
@@ -253,7 +252,7 @@ EXPORT int MoveToEx(P hdc, int x, int y, int *old)
 	return 1;
 }
 
-EXPORT int LineTo(P hdc, int x, int y)
+int LineTo(P hdc, int x, int y)
 {
 	DC *d = begin(hdc);
 	int op = d->rop == 10 ? xorOn(d) : -1;
@@ -266,7 +265,7 @@ EXPORT int LineTo(P hdc, int x, int y)
 	return 1;
 }
 
-EXPORT int Rectangle(P hdc, int l, int t, int r, int b)
+int Rectangle(P hdc, int l, int t, int r, int b)
 {
 	DC *d = begin(hdc);
 	int e = d->mode != 2, op = d->rop == 10 ? xorOn(d) : -1;	/* GM_COMPATIBLE leaves out the right and bottom edge */
@@ -284,7 +283,7 @@ EXPORT int Rectangle(P hdc, int l, int t, int r, int b)
 
 /* Text alignment TA_LEFT 0, TA_RIGHT 2, TA_CENTER 6 around x, from the top at y; the font's
    escapement turns it; bk mode OPAQUE (2) fills the background white first. Text is black. */
-EXPORT int TextOutW(P hdc, int x, int y, const WCHAR *s, int n)
+int TextOutW(P hdc, int x, int y, const WCHAR *s, int n)
 {
 	DC *d = begin(hdc);
 	P font = fontOf(d), fmt = fmts[(d->align & 6) == 6 ? 1 : (d->align & 6) == 2 ? 2 : 0];
@@ -308,7 +307,7 @@ EXPORT int TextOutW(P hdc, int x, int y, const WCHAR *s, int n)
 	return 1;
 }
 
-EXPORT int GetTextExtentPoint32W(P hdc, const WCHAR *s, int n, int *size)
+int GetTextExtentPoint32W(P hdc, const WCHAR *s, int n, int *size)
 {
 	DC *d = begin(hdc);
 	RectF r = { 0, 0, 0, 0 }, box = r;

@@ -19,7 +19,7 @@ using TelnoRia;
 
 class Tmpl {
 	public string tag, def, comment = "", help = "", rfr, vals;
-	public int min, max, type, edit, len, no;
+	public int min, max, type, edit, len;
 	public List<string> val = new List<string>();
 	public List<Tmpl> rts = new List<Tmpl>();
 }
@@ -37,17 +37,17 @@ static class Program {
 			List<Tmpl> roots = parse(File.ReadAllLines(file));
 			Directory.CreateDirectory(args[1]);
 			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "vals.bin")))) {
-				w.Write(count(vals.Count, 255, "value lists"));
+				w.Write((byte) vals.Count);
 				foreach (KeyValuePair<string, List<string>> kv in vals) {
 					w.WriteASCII(kv.Key);
-					w.Write(count(kv.Value.Count, 255, "values of " + kv.Key));
+					w.Write((byte) kv.Value.Count);
 					foreach (string s in kv.Value) utf(w, s);
 				}
 			}
 			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "subs.bin"))))
 				w.Write((byte) 0);
 			using (MBinaryWriter w = new MBinaryWriter(File.Create(Path.Combine(args[1], "temps.bin")))) {
-				w.Write(count(roots.Count, 255, "top-level templates"));
+				w.Write((byte) roots.Count);
 				foreach (Tmpl t in roots) write(w, t);
 			}
 			return 0;
@@ -75,7 +75,7 @@ static class Program {
 			else cur.Add(new Line(cur == top ? ind : ind - 2, text, i + 1));
 		}
 		List<Line> all = new List<Line>();
-		expand(top, 0, all, new Stack<string>());
+		expand(top, 0, all);
 
 		List<Tmpl> roots = new List<Tmpl>(), open = new List<Tmpl>();
 		foreach (Line l in all) {
@@ -91,22 +91,15 @@ static class Program {
 			(lev == 0 ? roots : open[lev - 1].rts).Add(t);
 			open.Add(t);
 		}
-		HashSet<string> tops = new HashSet<string>();
-		foreach (Tmpl t in roots)
-			if (!tops.Add(t.tag)) throw err(t.no, "top-level " + t.tag + " twice");
-		foreach (Tmpl t in roots) check(t, tops);
 		return roots;
 	}
 
-	static void expand(List<Line> src, int baseInd, List<Line> dst, Stack<string> path) {
+	static void expand(List<Line> src, int baseInd, List<Line> dst) {
 		foreach (Line l in src) {
 			if (l.text[0] != '+') { dst.Add(l with { ind = baseInd + l.ind }); continue; }
 			string g = l.text.Substring(1);
 			if (!groups.ContainsKey(g)) throw err(l.no, "no @group " + g);
-			if (path.Contains(g)) throw err(l.no, "@group " + g + " includes itself");
-			path.Push(g);
-			expand(groups[g], baseInd + l.ind, dst, path);
-			path.Pop();
+			expand(groups[g], baseInd + l.ind, dst);
 		}
 	}
 
@@ -114,15 +107,10 @@ static class Program {
 		string[] p = l.text.Split('|');
 		string[] f = p[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (f.Length < 6) throw err(l.no, "TAG MIN MAX TYPE EDIT LEN expected");
-		Tmpl t = new Tmpl { no = l.no };
-		t.tag = ascii(f[0], l.no);
-		t.min = num(f[1], -128, 127, l.no);
-		t.max = f[2] == "*" ? 65535 : num(f[2], 0, 65535, l.no);
-		t.type = num(f[3], -2, 22, l.no);
-		t.edit = num(f[4], -128, 127, l.no);
-		t.len = f[5] == "*" ? 255 : num(f[5], 0, 254, l.no);
+		Tmpl t = new Tmpl { tag = f[0], min = int.Parse(f[1]), max = f[2] == "*" ? 65535 : int.Parse(f[2]),
+			type = int.Parse(f[3]), edit = int.Parse(f[4]), len = f[5] == "*" ? 255 : int.Parse(f[5]) };
 		foreach (string o in f.Skip(6)) {
-			if (o.StartsWith("ref=")) t.rfr = ascii(o.Substring(4), l.no);
+			if (o.StartsWith("ref=")) t.rfr = o.Substring(4);
 			else if (o.StartsWith("vals=") && vals.ContainsKey(o.Substring(5))) t.vals = o.Substring(5);
 			else throw err(l.no, "unknown " + o);
 		}
@@ -130,13 +118,6 @@ static class Program {
 		if (p.Length > 2) t.comment = p[2].Trim();
 		if (p.Length > 3) t.help = p[3].Trim();
 		return t;
-	}
-
-	static void check(Tmpl t, HashSet<string> tops) {
-		if (t.rfr != null && !tops.Contains(t.rfr)) throw err(t.no, "ref=" + t.rfr + " is not a top-level template");
-		if ((t.vals == null ? 0 : vals[t.vals].Count) + t.val.Count > 255) throw err(t.no, "over 255 values");
-		if (t.rts.Count > 65535) throw err(t.no, "over 65535 sub-templates");
-		foreach (Tmpl c in t.rts) check(c, tops);
 	}
 
 	static void write(MBinaryWriter w, Tmpl t) {
@@ -164,24 +145,8 @@ static class Program {
 	// ReadJavaUTF: a 2-byte length, then UTF-8
 	static void utf(MBinaryWriter w, string s) {
 		byte[] b = Encoding.UTF8.GetBytes(s);
-		if (b.Length > 65535) throw new Exception("text over 65535 bytes: " + s.Substring(0, 40));
 		w.WriteUInt16LE((ushort) b.Length);
 		w.Write(b);
-	}
-
-	static byte count(int n, int max, string what) {
-		if (n > max) throw new Exception("over " + max + " " + what);
-		return (byte) n;
-	}
-
-	static string ascii(string s, int no) {
-		if (s.Length > 255 || s.Any(c => c < '!' || c > '~')) throw err(no, "not a printable ASCII name: " + s);
-		return s;
-	}
-
-	static int num(string s, int lo, int hi, int no) {
-		if (!int.TryParse(s, out int n) || n < lo || n > hi) throw err(no, s + " is not in " + lo + ".." + hi);
-		return n;
 	}
 
 	static FormatException err(int no, string msg) {
