@@ -143,7 +143,7 @@ namespace TelnoRia
             rel.undoredo.complete();
             rel.treeChgd = true;
             rel.updateLists();
-            if (rel.pedigree != null) rel.pedigree.refresh();
+            if (rel.pedigree != null && !rel.pedigree.IsDisposed) rel.pedigree.refresh();
             rel.tc.Invalidate();
         }
 

@@ -425,7 +425,7 @@ namespace TelnoRia {
 			ur.complete();
 			rel.treeChgd = true;
 			rel.updateLists();
-			if (rel.pedigree != null) rel.pedigree.refresh();
+			if (rel.pedigree != null && !rel.pedigree.IsDisposed) rel.pedigree.refresh();
 			rel.tc.calcSize();
 			rel.tc.Invalidate();
 			return true;

@@ -834,8 +834,8 @@ namespace TelnoRia {
 				}
 				// recEdit.show(null, true)
 				recEdit.show((Family) null, true);
-				// if pedigree != null: pedigree.refresh
-				if (pedigree != null) pedigree.refresh();
+				// if pedigree != null && not pedigree.IsDisposed: pedigree.refresh
+				if (pedigree != null && !pedigree.IsDisposed) pedigree.refresh();
 
 			// else if mnu == miCut || mnu == miCopy
 			} else if (mnu == miCut || mnu == miCopy) {
@@ -1778,8 +1778,8 @@ namespace TelnoRia {
 			checkSel();
 			// tc.Enabled = true
 			tc.Enabled = true;
-			// if pedigree != null: pedigree.reset
-			if (pedigree != null) pedigree.reset();
+			// if pedigree != null && not pedigree.IsDisposed: pedigree.reset
+			if (pedigree != null && !pedigree.IsDisposed) pedigree.reset();
 			// infoFrame.Visible = false
 			infoFrame.Visible = false;
 			// updateLists
@@ -1897,8 +1897,8 @@ namespace TelnoRia {
 			treeChgd = true;
 			// updateLists
 			updateLists();
-			// if pedigree != null: pedigree.refresh
-			if (pedigree != null) pedigree.refresh();
+			// if pedigree != null && not pedigree.IsDisposed: pedigree.refresh
+			if (pedigree != null && !pedigree.IsDisposed) pedigree.refresh();
 			// checkSel // ENABLING SELECTION MENU ITEMS
 			checkSel();
 			// tc.calcSize
@@ -1975,8 +1975,8 @@ namespace TelnoRia {
 			treeChgd = true;
 			// updateLists
 			updateLists();
-			// if pedigree != null: pedigree.refresh
-			if (pedigree != null) pedigree.refresh();
+			// if pedigree != null && not pedigree.IsDisposed: pedigree.refresh
+			if (pedigree != null && !pedigree.IsDisposed) pedigree.refresh();
 			// checkSel // ENABLING SELECTION MENU ITEMS
 			checkSel();
 			// tc.calcSize
@@ -3174,8 +3174,8 @@ namespace TelnoRia {
 			} else if (mnu == mPopPaste) {
 				// paste(xPop, yPop)
 				paste(xPop, yPop);
-				// if pedigree != null: pedigree.refresh
-				if (pedigree != null) pedigree.refresh();
+				// if pedigree != null && not pedigree.IsDisposed: pedigree.refresh
+				if (pedigree != null && !pedigree.IsDisposed) pedigree.refresh();
 			// else if mnu == mPopFams
 			} else if (mnu == mPopFams) {
 				// famList.show(null, tc.hitP)

@@ -186,6 +186,9 @@ namespace TelnoRia.Tests {
 			popup(rel, "mPopPed", "I3");
 			Assert.Same(ped, rel.pedigree);
 			Assert.Same(rel.pers["I3"], ped.person);
+			ped.Close(); // a closed pedigree is left alone by later changes
+			rel.delete(rel.pers["I7"]);
+			Assert.True(ped.IsDisposed);
 		}
 
 		// "Place above children" puts the box centred 60 above the top of its children; "Place
