@@ -138,6 +138,7 @@ namespace TelnoRia.Tests {
 		// File › Print: the print area of two landscape A4 sheets side by side.
 		[Fact]
 		public void PrintAreaOfLandscapeSheetsAcross() {
+			if (PrinterSettings.InstalledPrinters.Count == 0) return; // Mono makes no page settings without a printer
 			PrintDialog d = (PrintDialog) FormatterServices.GetUninitializedObject(typeof(PrintDialog));
 			PageSettings ps = new PageSettings();
 			ps.PaperSize = new PaperSize("A4", 827, 1169);
