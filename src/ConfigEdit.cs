@@ -303,7 +303,7 @@ namespace TelnoRia {
 
 
 		// a label with the standard settings
-		private Label getLabel (string txt) {
+		internal static Label getLabel (string txt) {
 			return new Label { Text = txt, AutoSize = true,
 				TextAlign = ContentAlignment.MiddleRight,
 				Anchor = AnchorStyles.Top | AnchorStyles.Bottom
@@ -312,7 +312,7 @@ namespace TelnoRia {
 
 
 		// a flow layout panel with tge standard settings
-		private FlowLayoutPanel getFLP () {
+		internal static FlowLayoutPanel getFLP () {
 			return new FlowLayoutPanel {
 				AutoSizeMode = AutoSizeMode.GrowAndShrink,
 				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left,

@@ -34,8 +34,9 @@ namespace TelnoRia {
 			};
 
 			// file Part ////////////////////////////////////
-			FlowLayoutPanel pn = getFLP();
-			pn.Controls.Add(getLabel(X.GedFile));
+			FlowLayoutPanel pn = ConfigEdit.getFLP();
+			pn.WrapContents = false;
+			pn.Controls.Add(ConfigEdit.getLabel(X.GedFile));
 			tfFile = new TextBox {Text = file, Width = 300};
 			pn.Controls.Add(tfFile);
 			bBrowse = new Button {Text = X.Browse_, AutoSize = true};
@@ -45,7 +46,8 @@ namespace TelnoRia {
 			// charset Part ////////////////////////////////////
 			rbHead = new RadioButton {Text = X.UseHeadCharset, AutoSize = true};
 			main.Controls.Add(rbHead);
-			pn = getFLP();
+			pn = ConfigEdit.getFLP();
+			pn.WrapContents = false;
 			rbChoose = new RadioButton {Text = X.CharSet_, AutoSize = true};
 			pn.Controls.Add(rbChoose);
 			chEnc = new ComboBox {DropDownStyle = ComboBoxStyle.DropDownList};
@@ -60,11 +62,12 @@ namespace TelnoRia {
 			// options Part ////////////////////////////////////
 			cbRemFam = new CheckBox {Text = X.IfIncompFamFnd, AutoSize = true, Checked = true};
 			main.Controls.Add(cbRemFam);
-			pn = getFLP();
+			pn = ConfigEdit.getFLP();
+			pn.WrapContents = false;
 			cbConcSp = new CheckBox {Text = X.InsSpCONC, AutoSize = true};
 			pn.Controls.Add(cbConcSp);
 			// AnselReader joins CONC lines itself, without a space
-			pn.Controls.Add(getLabel(X.UnicodeNotAnsel));
+			pn.Controls.Add(ConfigEdit.getLabel(X.UnicodeNotAnsel));
 			main.Controls.Add(pn);
 			cbCorrTags = new CheckBox {Text = X.CorrTags, AutoSize = true, Checked = true};
 			main.Controls.Add(cbCorrTags);
@@ -171,24 +174,5 @@ namespace TelnoRia {
 			} else if (sender == bCanc)
 				Close();
 		} // button_Click
-
-
-		// a label with the standard settings
-		private Label getLabel(string txt) {
-			return new Label {Text = txt, AutoSize = true,
-				TextAlign = System.Drawing.ContentAlignment.MiddleLeft,
-				Anchor = AnchorStyles.Top | AnchorStyles.Bottom
-			};
-		} // getLabel
-
-
-		// a flow layout panel with the standard settings
-		private FlowLayoutPanel getFLP() {
-			return new FlowLayoutPanel {
-				AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false,
-				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left,
-				AutoSize = true
-			};
-		} // getFLP
 	} // class ImpGedDialog
 } // namespace TelnoRia

@@ -52,7 +52,7 @@ namespace TelnoRia {
 			pf.VisibleChanged += (s, e) => { if (pf.Visible && !pf.updated) pf.show(links); };
 			// A link "#id" goes to that record.
 			wb.Navigating += (s, e) => {
-				Record r = find(e.Url.Fragment.TrimStart('#'));
+				Record r = this.rel.find(e.Url.Fragment.TrimStart('#'));
 				if (r == null) return;
 				e.Cancel = true;
 				show(this.rel, r);
@@ -71,7 +71,7 @@ namespace TelnoRia {
 
 		// Rebuilds the pages from the tree; the record is looked up again by id, as undo replaces it.
 		internal void update() {
-			rec = rec is Header ? rel.head : find(rec.id);
+			rec = rec is Header ? rel.head : rel.find(rec.id);
 			if (rec == null) { // removed from the tree
 				Visible = false;
 				return;
@@ -87,13 +87,6 @@ namespace TelnoRia {
 			pf.updated = false;
 			if (pf.Visible) pf.show(links);
 			updated = true;
-		}
-
-		Record find(string id) {
-			if (rel.pers.ContainsKey(id)) return rel.pers[id];
-			if (rel.fams.ContainsKey(id)) return rel.fams[id];
-			if (rel.records.ContainsKey(id)) return rel.records[id];
-			return null;
 		}
 
 		// Closing only hides the window for reuse.

@@ -234,8 +234,7 @@ namespace TelnoRia {
 		internal void showRecData(Record r) {
 			string s = r.ToString();
 			if (r.rfr != null) {
-				Record t = clones.ContainsKey(r.rfr) ? clones[r.rfr] : rel.pers.ContainsKey(r.rfr) ? rel.pers[r.rfr] :
-					rel.fams.ContainsKey(r.rfr) ? rel.fams[r.rfr] : rel.records.ContainsKey(r.rfr) ? rel.records[r.rfr] : null;
+				Record t = clones.ContainsKey(r.rfr) ? clones[r.rfr] : rel.find(r.rfr);
 				s += ": " + (t is Person ? rel.perToString((Person)t, 5, clones) : t is Family ? rel.famToString((Family)t, 0, clones) :
 					t != null ? t.toStringOf(60) : X.NotFound);
 			}

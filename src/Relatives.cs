@@ -3008,6 +3008,14 @@ namespace TelnoRia {
 			return new int[] {minX, maxX, minY, maxY};
 		}
 
+		// The person, family or shared record of an id, or null.
+		internal Record find(string id) {
+			if (pers.ContainsKey(id)) return pers[id];
+			if (fams.ContainsKey(id)) return fams[id];
+			if (records.ContainsKey(id)) return records[id];
+			return null;
+		}
+
 		// func getNewId(prefix: string): string
 		internal string getNewId(string prefix) {
 			// var i = 1

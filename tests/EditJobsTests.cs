@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TelnoRia.Tests.TestTree;
 
 namespace TelnoRia.Tests {
 	// The Edit menu's jobs and the mouse on the canvas, on a small tree, through the handlers the
@@ -30,10 +30,6 @@ namespace TelnoRia.Tests {
 			e.add("FAMS", "F1", null); m.add("FAMS", "F1", null);
 			k.add("FAMC", "F1", null); a.add("FAMC", "F1", null);
 			return rel;
-		}
-
-		internal static object get(object o, string field) {
-			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
 		internal static void menu(Relatives rel, string handler, string item) {

@@ -39,6 +39,10 @@ namespace TelnoRia.Tests {
 			return rel;
 		}
 
+		internal static object get(object o, string field) {
+			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+		}
+
 		internal static void set(object o, string field, object v) {
 			o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, v);
 		}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using static TelnoRia.Tests.TestTree;
 using static TelnoRia.Tests.EditJobsTests;
 
 namespace TelnoRia.Tests {
