@@ -255,7 +255,7 @@ namespace TelnoRia {
 					U.BG_CLR = U.COLOR(clr);
 					lines.Append("\r\n").Append("bgcolor=").Append(U.ToHexString(U.BG_CLR));
 				}
-				if (rel.tc.Enabled)
+				if (rel.fileName != null) // a tree is open
 					rel.tc.BackColor = U.BG_CLR;
 
 				// stamp for changing a record

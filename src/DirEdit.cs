@@ -43,7 +43,6 @@ namespace TelnoRia
             // The right edge sits at MIN_WIDTH - 10. The Right anchor keeps it at the right when
             // the form widens.
             bDir.Location = new Point(MIN_WIDTH - bDir.Width - 10, 10);
-            bDir.Anchor = AnchorStyles.Right;
 
             tf = new TextBox();
             if (data != null)
@@ -51,7 +50,6 @@ namespace TelnoRia
             // Leaves 10 on the left and 5 before the button. With a 30 wide button, tf spans
             // 10..305 and the button 310..340.
             tf.Width = MIN_WIDTH - bDir.Width - 25;
-            tf.Anchor = AnchorStyles.Left | AnchorStyles.Right;
 
             var pB = new CenterLayoutPanel(2);
             pB.Anchor = AnchorStyles.Left | AnchorStyles.Right;
@@ -75,6 +73,9 @@ namespace TelnoRia
             pB.Dock = DockStyle.Bottom;
 
             ClientSize = new Size(MIN_WIDTH, sy + pB.PreferredSize.Height);
+            // Anchored once the form has its size, so they keep the places given above.
+            bDir.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            tf.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
             // Height is fixed; only the width can grow, from here up to 1200.
             MinimumSize = Size;

@@ -32,6 +32,10 @@ namespace TelnoRia
         {
             Stream inp = null;
             BinaryWriter o = null;
+            // Calls onto the progress dialog from this thread need its handle, which ShowDialog
+            // on the UI thread may not have created yet.
+            while (!progress.IsHandleCreated)
+                Thread.Sleep(10);
             try {
                 WebRequest req = WebRequest.Create(url);
                 req.Timeout = 15000;

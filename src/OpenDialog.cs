@@ -93,7 +93,6 @@ namespace TelnoRia {
           // The dialog is closed before the file is loaded.
           Close();
           rel.openFile(rf.FileName, null, null);
-          Close();
         }
       } else if (sender==bOk) {
         string path=tfFile.Text.Trim();
@@ -121,7 +120,6 @@ namespace TelnoRia {
         }
         Close();
         rel.openFile(path, fileCopy==null?null:fileCopy.FullName, null);
-        Close();
       } else if (sender==bCanc)
         Close();
     }

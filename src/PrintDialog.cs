@@ -226,7 +226,7 @@ namespace TelnoRia
             chHor.Minimum = 1;
             chHor.Maximum = 100;
             chHor.AutoSize = true;
-            chHor.Width = chHor.PreferredSize.Width;
+            chHor.Width = Math.Max(chHor.PreferredSize.Width, 50);
             chHor.Location = new Point(x, y);
             x += chHor.Width + 10;
             Label lbx = new Label();
@@ -239,7 +239,7 @@ namespace TelnoRia
             chVer.Maximum = 100;
             chVer.AutoSize = true;
             chVer.Location = new Point(x, y);
-            chVer.Width = chVer.PreferredSize.Width;
+            chVer.Width = Math.Max(chVer.PreferredSize.Width, 50);
             x = 10;
             y += chSrc.Height + 10;
 
@@ -386,8 +386,8 @@ namespace TelnoRia
         }
 
         /// <summary>
-        /// Print hides the dialog and prints every sheet synchronously, and only then closes and
-        /// disposes the form. Cancel just closes and disposes it.
+        /// Print hides the dialog and prints every sheet synchronously, and only then closes the
+        /// form. Cancel just closes it.
         /// </summary>
         void button_Click(object but, EventArgs e)
         {
@@ -456,12 +456,10 @@ namespace TelnoRia
                 pd.Print();
                 rel.Cursor = Cursors.Default;
                 Close();
-                Close();
                 return;
             }
             if (but == bCanc)
             {
-                Close();
                 Close();
                 return;
             }

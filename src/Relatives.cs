@@ -3248,6 +3248,10 @@ namespace TelnoRia {
 						MessageBox.Show(this, Resources.NoChilForPer, Resources.Warning);
 						return;
 					}
+					// treeChgd = true
+					treeChgd = true;
+					// tc.calcSize
+					tc.calcSize();
 					// tc.Invalidate
 					tc.Invalidate();
 				}
@@ -3310,6 +3314,10 @@ namespace TelnoRia {
 						MessageBox.Show(this, Resources.NoParForPer, Resources.Warning);
 						return;
 					}
+					// treeChgd = true
+					treeChgd = true;
+					// tc.calcSize
+					tc.calcSize();
 					// tc.Invalidate
 					tc.Invalidate();
 				}

@@ -127,22 +127,22 @@ namespace TelnoRia {
     }
 
     // ---- helpers ----
-    // Runs a on the UI thread of c; a disposed control is left alone.
+    // Runs a on the UI thread of c; a disposed or closed control is left alone.
     internal static void CALL_SAFE(Control c, Action a) {
       if (c.IsDisposed) return;
       try {
         if (c.InvokeRequired) c.Invoke(a); else a();
       } catch (ObjectDisposedException) {
-      } catch (InvalidOperationException) when (c.IsDisposed) {}
+      } catch (InvalidOperationException) when (c.IsDisposed || !c.IsHandleCreated) {}
     }
 
-    // Like the above, returning f's result; a disposed control gives true (stop).
+    // Like the above, returning f's result; a disposed or closed control gives true (stop).
     internal static bool CALL_SAFE(Control c, Func<bool> f) {
       if (c.IsDisposed) return true;
       try {
         return c.InvokeRequired ? (bool)c.Invoke(f) : f();
       } catch (ObjectDisposedException) {
-      } catch (InvalidOperationException) when (c.IsDisposed) {}
+      } catch (InvalidOperationException) when (c.IsDisposed || !c.IsHandleCreated) {}
       return true;
     }
 

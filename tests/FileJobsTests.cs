@@ -47,8 +47,8 @@ namespace TelnoRia.Tests {
 			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 		}
 
-		// File › Open with an http:// address: FileLoader fetches the file (its run(), without the
-		// modal progress window of load()), openFile reads the copy.
+		// File › Open with an http:// address: FileLoader.load fetches the file behind its modal
+		// progress window, which the download thread closes; openFile reads the copy.
 		[Fact]
 		public void RelFromWebServerOpens() {
 			string dir = TempDir();
@@ -71,9 +71,8 @@ namespace TelnoRia.Tests {
 			try {
 				Relatives rel = TestTree.Main();
 				Uri url = new Uri("http://127.0.0.1:" + port + "/tree.rel");
-				FileLoader fl = new FileLoader(rel) { url = url, progress = new Progress(rel) };
-				TestTree.call(fl, "run");
-				Assert.True(rel.openFile(url.ToString(), fl.file.FullName, null));
+				FileInfo copy = new FileLoader(rel).load(url);
+				Assert.True(rel.openFile(url.ToString(), copy.FullName, null));
 				Assert.Equal(new[] { "I1", "I2", "I3" }, rel.pers.Keys);
 				Assert.Equal("tree.rel", rel.fileName);
 				Assert.Null(rel.fileExt); // File › Save asks for a local name

@@ -193,7 +193,8 @@ namespace TelnoRia.Tests {
 		}
 
 		// "Place above children" puts the box centred 60 above the top of its children; "Place
-		// below parents" centred 60 below the lowest parent.
+		// below parents" centred 60 below the lowest parent. Each is a change of the tree, whose
+		// size is taken anew (Eva was the rightmost box).
 		[Fact]
 		public void PlaceAboveChildrenAndBelowParents() {
 			Relatives rel = tree();
@@ -201,10 +202,14 @@ namespace TelnoRia.Tests {
 			popup(rel, "mPopToChilds", "I5");
 			Assert.Equal((fred.x0 + greta.x1) / 2, eva.xC);
 			Assert.Equal(fred.y0 - 60, eva.y1);
+			Assert.True(rel.treeChgd);
+			Assert.Equal(rel.pers.Values.Max(p => p.x1), rel.tc.xMax);
+			rel.treeChgd = false;
 			popup(rel, "mPopToParents", "I6");
 			Person carl = rel.pers["I3"];
 			Assert.Equal((carl.x0 + eva.x1) / 2, fred.xC);
 			Assert.Equal(Math.Max(carl.y1, eva.y1) + 60, fred.y0);
+			Assert.True(rel.treeChgd);
 		}
 
 		// Tools > Templates opens one template tree (a second click brings it up again), whose every
