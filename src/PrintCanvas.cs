@@ -42,7 +42,7 @@ namespace TelnoRia
             // линия разрыва страниц
 
             float width, height;
-            RectangleF pa = PrintDialog.printableArea(ps);
+            RectangleF pa = PrintDialog.printableArea(parent.pageSettings);
             // In landscape the printable area's width and height are swapped.
             if (parent.pageSettings.Landscape)
             {
@@ -114,7 +114,6 @@ namespace TelnoRia
             rel.paintTree(hd, scale, parent.pers ,parent.fams, false, IntPtr.Zero , parent.cbColor.Checked , 0, 0, Width, 0);
             
             g.ReleaseHdc();
-            g.Dispose();
         }
     }
 }

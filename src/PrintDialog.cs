@@ -371,18 +371,25 @@ namespace TelnoRia
             bCanc.Click += button_Click;
             bHelp.Click += button_Click;
             chRes.SelectedIndexChanged += chRes_SelectedIndexChanged;
+            chSrc.SelectedIndexChanged += chSrc_SelectedIndexChanged;
             StartPosition = FormStartPosition.CenterParent;
             ResumeLayout();
 
             xform = new U.Xform();
-            // The constructor shows the dialog modally itself, so creating the form is all a
-            // caller needs to do.
+            // The constructor shows the dialog modally itself and disposes it once it is closed,
+            // so creating the form is all a caller needs to do.
             ShowDialog(rel);
+            Dispose();
         }
 
         void chRes_SelectedIndexChanged(object sender, EventArgs e)
         {
             pageSettings.PrinterResolution = resols[chRes.SelectedIndex];
+        }
+
+        void chSrc_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            pageSettings.PaperSource = sources[chSrc.SelectedIndex];
         }
 
         /// <summary>
@@ -652,6 +659,7 @@ namespace TelnoRia
                 foreach (PaperSource ps in pscs)
                 {
                     chSrc.Items.Add(ps.SourceName);
+                    sources.Add(ps);
                     if (pageSettings.PaperSource.Equals(ps))
                     {
                         j = i;

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -132,6 +133,49 @@ namespace TelnoRia.Tests {
 			} finally {
 				Directory.Delete(dir, true);
 			}
+		}
+
+		// File › Print after a change of printer: the paper source chosen is the page's, and the
+		// preview's sheet takes the shape of the paper size chosen.
+		[Fact]
+		public void NewPrintersSourceAndSizeGoToThePageAndPreview() {
+			string trays = PrinterSettings.InstalledPrinters.Cast<string>().FirstOrDefault(n => new PrinterSettings { PrinterName = n }.PaperSources.Count > 1);
+			if (trays == null) return; // needs a printer with two paper sources
+			Relatives rel = Tree();
+			string chosen = null, paged = null;
+			float paper = 0, sheet = 0;
+			Exception ex = null;
+			System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
+			t.Tick += delegate {
+				PrintDialog d = System.Windows.Forms.Application.OpenForms.OfType<PrintDialog>().FirstOrDefault();
+				if (d == null) return;
+				t.Stop();
+				try {
+					d.chPrinter.SelectedItem = trays;
+					d.chSrc.SelectedIndex = (d.chSrc.SelectedIndex + 1) % d.chSrc.Items.Count;
+					chosen = (string) d.chSrc.SelectedItem;
+					paged = d.pageSettings.PaperSource.SourceName;
+					PaperSize first = d.pageSettings.PaperSize;
+					PaperSize other = ((System.Collections.Generic.List<PaperSize>) TestTree.get(d, "papers")).First(p => Math.Abs((float) p.Width / p.Height - (float) first.Width / first.Height) > 0.05f);
+					d.chSize.SelectedItem = other.PaperName;
+					paper = (float) other.Width / other.Height;
+					Bitmap b = new Bitmap(d.can.Width, d.can.Height);
+					d.can.DrawToBitmap(b, new Rectangle(0, 0, b.Width, b.Height));
+					int[] across = Enumerable.Range(0, b.Width).Where(x => b.GetPixel(x, b.Height / 2).ToArgb() == Color.White.ToArgb()).ToArray();
+					int[] down = Enumerable.Range(0, b.Height).Where(y => b.GetPixel(b.Width / 2, y).ToArgb() == Color.White.ToArgb()).ToArray();
+					sheet = (float) (across.Last() - across.First()) / (down.Last() - down.First());
+				} catch (Exception e) {
+					ex = e;
+				} finally {
+					d.Close();
+				}
+			};
+			t.Start();
+			new PrintDialog(rel, PrinterSettings.InstalledPrinters);
+			t.Dispose();
+			Assert.Null(ex);
+			Assert.Equal(chosen, paged);
+			Assert.InRange(sheet, paper - 0.02f, paper + 0.02f);
 		}
 
 		// File › Print: the print area of two landscape A4 sheets side by side.
