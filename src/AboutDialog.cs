@@ -86,6 +86,7 @@ namespace TelnoRia
     private void tbEmail_MouseClick (object sender, MouseEventArgs e)
     {
       tbEmail.SelectAll();
+      if (tbEmail.ContextMenu != null) tbEmail.ContextMenu.Dispose();
       tbEmail.ContextMenu = new ContextMenu();
       MenuItem mi = tbEmail.ContextMenu.MenuItems.Add("Copy", copy_click);
       mi.Tag = tbEmail;
@@ -109,6 +110,7 @@ namespace TelnoRia
       Pen pen = new Pen(Color.Black);
       g.DrawRectangle(pen, 0, 0, wid - 1, hei - 1);
       g.DrawLine(pen, 30, yLine, wid - 30, yLine);
+      pen.Dispose();
     }
   }
 }

@@ -43,7 +43,7 @@ class MessBox : Form
         int clw = Math.Max(buws, 400);
         // Fixed width, at least 400, so long messages wrap and the label grows in height only.
         l.MinimumSize = l.MaximumSize = new Size(clw, 0);
-        ClientSize = new Size(clw, l.PreferredHeight+b1.PreferredSize.Height+12);
+        ClientSize = new Size(clw, l.PreferredSize.Height+b1.PreferredSize.Height+12);
         Controls.Add(l);
 
         // Centres the button row.
@@ -69,6 +69,7 @@ class MessBox : Form
 
         StartPosition = FormStartPosition.CenterParent;
         ShowDialog(own);
+        Dispose();
     }
 
     void button_Click(object sender, EventArgs e)

@@ -1,3 +1,6 @@
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 using TelnoRia.Properties;
 using Xunit;
 
@@ -93,6 +96,29 @@ namespace TelnoRia.Tests {
 			Assert.Null(rel.pers["P3"].get("FAMC"));
 			rel.undoredo.redo();
 			Assert.Equal("F1", rel.pers["P1"].getRef("FAMS"));
+		}
+
+		// The spouses-or-siblings box grows with a message that wraps: its buttons stay below it.
+		[Fact]
+		public void QuestionBoxFitsALongMessage() {
+			Relatives rel = TestTree.Main();
+			string mess = string.Join(" ", Enumerable.Repeat(X.SiblOrHW, 6));
+			Rectangle text = Rectangle.Empty, button = Rectangle.Empty, client = Rectangle.Empty;
+			Timer t = new Timer { Interval = 50 };
+			t.Tick += delegate {
+				MessBox b = Application.OpenForms.OfType<MessBox>().FirstOrDefault();
+				if (b == null) return;
+				t.Stop();
+				text = b.Controls.OfType<Label>().First().Bounds;
+				button = ((Button) TestTree.get(b, "b2")).Bounds;
+				client = b.ClientRectangle;
+				((Button) TestTree.get(b, "b2")).PerformClick();
+			};
+			t.Start();
+			Assert.Equal(X.Sibls, new MessBox(rel, X.HusbAndWife, X.Sibls, mess, X.NewFamFromSel).result);
+			t.Dispose();
+			Assert.True(text.Bottom <= button.Top, text + " over " + button);
+			Assert.True(button.Bottom <= client.Bottom, button + " out of " + client);
 		}
 
 		[Fact]
