@@ -209,6 +209,7 @@ namespace TelnoRia {
       MinimumSize = MaximumSize = Size;
       // Modal; the constructor returns only after the dialog is disposed.
       _ = ShowDialog(d);
+      Dispose();
     }
 
     void ch81_SelectedValueChanged(object sender, EventArgs e) {
@@ -268,8 +269,7 @@ namespace TelnoRia {
             _ = MessageBox.Show(rel, GenSoftProps.X.Wrong1stInDateRange, GenSoftProps.X.Error);
             return;
           }
-          // With no item selected the index is -1, no case matches, val stays null and the field
-          // is left unchanged.
+          // With no item selected the index is -1 and the dialog stays open with an error.
           switch(ch81.SelectedIndex) {
             case 0: {
                 string d2 = de85.Date;
@@ -286,6 +286,9 @@ namespace TelnoRia {
             case 2:
               val = "AFT " + d1;
               break;
+            default:
+              _ = MessageBox.Show(this, GenSoftProps.X.ChooseDateRangeKind, GenSoftProps.X.Error);
+              return;
           }
         } else if(cb84.Checked) {
           string d = de86.Date;
@@ -293,7 +296,11 @@ namespace TelnoRia {
             _ = MessageBox.Show(rel, GenSoftProps.X.WrongAproxDate, GenSoftProps.X.Error);
             return;
           }
-          // With no qualifier selected this yields a leading space before the date.
+          // Without a qualifier the date would be stored, and read back, as an exact one.
+          if(ch82.SelectedItem == null) {
+            _ = MessageBox.Show(this, GenSoftProps.X.ChooseAproxDateKind, GenSoftProps.X.Error);
+            return;
+          }
           val = ch82.SelectedItem?.ToString() + " " + d;
         } else if(cb85.Checked) {
           string d = de87.Date;
@@ -329,8 +336,7 @@ namespace TelnoRia {
             return;
           }
         }
-        // val is null only when the range qualifier is unselected; the field is then kept as it
-        // was.
+        // Every choice either sets val or returns above.
         if(val != null)
           target.Text = val;
         Close();

@@ -59,8 +59,9 @@ namespace TelnoRia
 
             chMonth = new ComboBox();
             chMonth.DropDownStyle = ComboBoxStyle.DropDownList;
-            // Replaced by the Gregorian row as soon as chCal gets its first selection below.
-            foreach (String m in months[2]) chMonth.Items.Add(m);
+            // The Gregorian row, which stays without a calendar box; with one it is rebuilt when
+            // chCal gets its first selection below.
+            foreach (String m in months[0]) chMonth.Items.Add(m);
             U.CalcSize(chMonth);
 
             // Fires chCal_SelectedIndexChanged, which rebuilds chMonth, so this must follow
@@ -157,13 +158,14 @@ namespace TelnoRia
                 if (calInd != value)
                 {
                     // The month position is kept across calendars, so the third month stays
-                    // selected as the third month of the new calendar.
+                    // selected as the third month of the new calendar; the thirteenth month of
+                    // Hebrew or French has no place in row 0 and is dropped.
                     int chMonthInd = chMonth.SelectedIndex;
                     chMonth.Items.Clear();
-                    for (int i = 0; i < 13; i++)
+                    for (int i = 0; i < months[value].Length; i++)
                         chMonth.Items.Add(months[value][i]);
                     U.CalcSize(chMonth);
-                    if (chMonthInd >= 0)
+                    if (chMonthInd >= 0 && chMonthInd < chMonth.Items.Count)
                         chMonth.SelectedIndex = chMonthInd;
                     // B.C. applies only to row 0 calendars.
                     if (cbBC != null)

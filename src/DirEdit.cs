@@ -128,9 +128,12 @@ namespace TelnoRia
             {
                 dir = tf.Text.Trim();
 
-                // Blank text keeps the dialog open.
+                // Blank text keeps the dialog open, with dir null again until a folder is saved.
                 if (dir.Equals(""))
+                {
+                    dir = null;
                     return;
+                }
             }
             else if (sender == bCanc)
             {

@@ -107,6 +107,7 @@ namespace TelnoRia {
 		}
 		// Each Add starts from the first candidate, not the last choice.
 		chEdit.chCs.SelectedIndex = 0;
+		chEdit.ok = false;
 		chEdit.ShowDialog(this);
 		if (chEdit.ok) {
 		    Person s = toChoose[chEdit.chCs.SelectedIndex];
@@ -157,9 +158,12 @@ namespace TelnoRia {
 			break;
 		    }
 		}
+		chEdit.ok = false;
 		chEdit.ShowDialog(this);
-		// The result is read even if the dialog was not confirmed; an unchanged choice leaves
-		// everything as it was.
+		// A choice that was not confirmed, or an unchanged one, leaves everything as it was.
+		if (!chEdit.ok) {
+		    return;
+		}
 		string oldref = newChilds[selectedIdx].rfr;
 		string newref = toChoose[chEdit.chCs.SelectedIndex].id;
 		if (!oldref.Equals(newref)) {

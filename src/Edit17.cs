@@ -115,17 +115,20 @@ namespace TelnoRia {
 		newB = number;
 		sbB.Value = number;
 	    }
+	    // Kept up to date here, so edit() saves the entered colour even before a repaint.
+	    newClr = Color.FromArgb(newR, newG, newB);
 	    Invalidate(rect);
 	}
 	
+	// Value is set only after Scroll returns, so the new position is read from the event.
 	private void sb_Scroll(object sb, ScrollEventArgs e)
 	{
 	    if (sb == sbR) {
-		tfR.Text = sbR.Value.ToString();
+		tfR.Text = e.NewValue.ToString();
 	    } else if (sb == sbG) {
-		tfG.Text = sbG.Value.ToString();
+		tfG.Text = e.NewValue.ToString();
 	    } else if (sb == sbB) {
-		tfB.Text = sbB.Value.ToString();
+		tfB.Text = e.NewValue.ToString();
 	    }
 	}
 
@@ -163,7 +166,7 @@ namespace TelnoRia {
 	    Pen p = new Pen(Color.Black);
 	    g.DrawRectangle(p, rect);
 	    br.Dispose();
-	    g.Dispose();
+	    p.Dispose();
 	}
 
 	internal override bool clear()

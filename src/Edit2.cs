@@ -646,7 +646,7 @@ namespace TelnoRia
 				// dir "img" and file "C:\tree\img\a.jpg" give "a.jpg"; the +1 skips the separating
 				// backslash.
 				string dir1 = rel.fileDir + "\\" + dir;
-				if (ret.StartsWith(dir1))
+				if (ret.StartsWith(dir1 + System.IO.Path.DirectorySeparatorChar))
 					{
 					s = ret.Substring(dir1.Length + 1);
 					break;
@@ -654,7 +654,7 @@ namespace TelnoRia
 				}
 			// Otherwise a path under the tree's own directory is stored relative to it; any other
 			// path is kept whole.
-			if (s == null && ret.StartsWith(rel.fileDir))
+			if (s == null && ret.StartsWith(rel.fileDir + System.IO.Path.DirectorySeparatorChar))
 				s = ret.Substring(rel.fileDir.Length + 1);
 			tfURL.Text = s == null ? ret.ToString() : s;
 			}
@@ -729,13 +729,13 @@ namespace TelnoRia
 			Record nt = notes[ind];
 			int i = 0, j;
 			// rec.recs holds all subrecords, not only NOTEs, so the note's position there must be
-			// searched; the swap exchanges it with whatever subrecord sits next to it in rec.recs.
+			// searched; the swap exchanges it with the previous NOTE, wherever that sits in rec.recs.
 			j = rec.recs.Length; //~ SLOW!
 			for (; i < j; i ++)
 				if (rec.recs[i] == nt) break;
-			// ind > 0 means an earlier NOTE exists, so i is at least 1 here.
-			Record r = rec.recs[i-1];
-			rec.recs[i-1] = nt;
+			Record r = notes[ind - 1];
+			int k = Array.IndexOf(rec.recs, r);
+			rec.recs[k] = nt;
 			rec.recs[i] = r;
 			// The list is rebuilt from rec after the swap so notes and the list box follow the new
 			// order.
@@ -752,9 +752,10 @@ namespace TelnoRia
 			j = rec.recs.Length; //~ SLOW!
 			for (; i < j; i ++)
 				if (rec.recs[i] == nt) break;
-			// ind is not the last NOTE, so a later subrecord exists and i + 1 is in range.
-			Record r = rec.recs[i + 1];
-			rec.recs[i + 1] = nt;
+			// ind is not the last NOTE, so a later NOTE exists; it need not be the next subrecord.
+			Record r = notes[ind + 1];
+			int k = Array.IndexOf(rec.recs, r);
+			rec.recs[k] = nt;
 			rec.recs[i] = r;
 			fillNotes();
 			lstNotes.SelectedIndex = ind + 1;

@@ -337,7 +337,8 @@ namespace TelnoRia
                     chD.SelectedItem = s1 ;
 
                     string s2 = s.Substring(j0, j1 - j0).Trim() ;
-                    chM.SelectedItem = s2 ;
+                    // Month items are upper case, as in the shorter forms below.
+                    chM.SelectedItem = s2.ToUpper() ;
 
                     string s3 = s.Substring(j1).Trim() ;
                     tfY.Text = s3 ;
@@ -439,7 +440,7 @@ namespace TelnoRia
 
             Label date1 = new Label() ;
             date1.Text = TelnoRia.Properties.X.Surname ;
-            date1.Size = date0.PreferredSize ;
+            date1.Size = date1.PreferredSize ;
             date1.Location = new Point(260, 10) ;
 
             tfS = new TextBox() ;

@@ -142,13 +142,13 @@ namespace TelnoRia {
         // to that folder. For example, with data folder C:\fam and C:\fam\pics\a.jpg chosen, the
         // stored value is pics\a.jpg. The + 1 skips the separating backslash.
         string[] mdir = rel.head.getVals ("_MDIR");
-        if (path.StartsWith (rel.fileDir))
+        if (path.StartsWith (rel.fileDir + System.IO.Path.DirectorySeparatorChar))
           file = path.Substring (rel.fileDir.Length + 1);
         else if (mdir != null) {
           file = null;
           foreach (string m in mdir) {
             string d = rel.fileDir + "\\" + m;
-            if (path.StartsWith (d)) {
+            if (path.StartsWith (d + System.IO.Path.DirectorySeparatorChar)) {
               file = path.Substring (d.Length + 1);
               break;
             }
@@ -221,16 +221,17 @@ namespace TelnoRia {
         if (i <= 0) return;
         Record rn = notes[i], r1;
         // notes holds only the NOTE children, while rec.recs holds all children. The swap
-        // therefore happens in rec.recs with the neighbouring child, which may be a TITL, FILE or
-        // FORM entry rather than another note.
+        // therefore happens in rec.recs with the previous note, wherever it sits there; the child
+        // right before may be a TITL, FILE or FORM entry.
         int k = 0, n = rec.recs.Length;
         for (int j = 0; j < n; j++)
           if (rec.recs[j] == rn) {
             k = j;
             break;
           }
-        r1 = rec.recs[k - 1];
-        rec.recs[k - 1] = rn;
+        r1 = notes[i - 1];
+        int k1 = Array.IndexOf (rec.recs, r1);
+        rec.recs[k1] = rn;
         rec.recs[k] = r1;
         fillNotes ();
         lstNotes.SelectedIndex = i - 1;
@@ -247,9 +248,10 @@ namespace TelnoRia {
             k = j;
             break;
           }
-        // As with Up, the neighbour here is the next child of rec, which need not be a note.
-        r2 = rec.recs[k + 1];
-        rec.recs[k + 1] = rn;
+        // As with Up, the swap is with the next note, which need not be the next child of rec.
+        r2 = notes[i + 1];
+        int k2 = Array.IndexOf (rec.recs, r2);
+        rec.recs[k2] = rn;
         rec.recs[k] = r2;
         fillNotes ();
         lstNotes.SelectedIndex = i + 1;

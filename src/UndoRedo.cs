@@ -161,8 +161,9 @@ namespace TelnoRia {
 		}
 		// восстановить действия из стека
 		 internal void redo() {
-			// Redo is only possible while sets remain above pos; complete clears them.
-			if (pos >= max) return;
+			// Redo is only possible while sets remain above pos; complete clears them. Like undo,
+			// it is refused while a set is still being collected, because currSet is reused below.
+			if (currSet != null || pos >= max) return;
 			pos++;
 			UndoSet us = stack[pos];
 			// повторять перемещения персон

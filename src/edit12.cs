@@ -86,7 +86,7 @@ namespace TelnoRia
 
         internal override bool set ()
         {
-            String str = rec.val;
+            String str = rec.val ?? "";
             if ( pat.IsMatch ( str ) )
             {
                 // Upper-casing is needed because the combo items are upper case while the regex
@@ -97,12 +97,12 @@ namespace TelnoRia
             }
             else
             {
-                // Indexing assumes val is non-empty; an empty string would throw here.
-                if ( str [ 0 ] == '(' ) str = str.Substring ( 1 );
+                // An empty value, or "(" alone, leaves the text empty.
+                if ( str.Length > 0 && str [ 0 ] == '(' ) str = str.Substring ( 1 );
                 // After the leading parenthesis is stripped, "(x)" becomes "x)" and then "x", and
                 // an unbalanced "(x" stays "x".
                 int len = str.Length - 1;
-                if ( str [ len ] == ')' ) str = str.Substring ( 0, len );
+                if ( len >= 0 && str [ len ] == ')' ) str = str.Substring ( 0, len );
                 tf.Text = str;
                 ch.SelectedIndex = 0;
                 cb2.Checked = true;

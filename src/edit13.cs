@@ -306,7 +306,7 @@ namespace TelnoRia
                 rdd = null;
                 deat.remove ( rdp );
                 rdp = null;
-                if ( deat.recs == null )
+                if ( deat.recs == null && deat.val == null )
                 {
                     pers.remove ( deat );
                     deat = null;

@@ -69,6 +69,24 @@ namespace TelnoRia.Tests {
 			Assert.False(rel.miReDo.Enabled);
 		}
 
+		// Redo waits while another action is still being collected, as undo does: that action is
+		// neither mixed into the redone step nor lost.
+		[Fact]
+		public void RedoWaitsForAPendingAction() {
+			Relatives rel = tree();
+			Person k = rel.pers["I3"], a = rel.pers["I4"];
+			rel.tc.sel.Add(a);
+			rel.tc.DownKey((int) Keys.Down);
+			menu(rel, "menuEditClicked", "miUnDo");
+			rel.undoredo.add(0, k.copyPos());
+			k.y0 += 10; k.y1 += 10;
+			menu(rel, "menuEditClicked", "miReDo");
+			Assert.Equal(300, a.y0);
+			rel.undoredo.complete();
+			menu(rel, "menuEditClicked", "miUnDo");
+			Assert.Equal(new[] { 300, 300 }, new[] { k.y0, a.y0 });
+		}
+
 		// A copied couple pastes as a new couple with its own family; undo takes the pasted
 		// records away and redo brings them back joined as pasted.
 		[Fact]

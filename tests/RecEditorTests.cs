@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
 using TelnoRia.Properties;
 using Xunit;
 
@@ -9,6 +12,14 @@ namespace TelnoRia.Tests {
 		static void apply(RecEditor red) {
 			Assert.Null(red.check());
 			Assert.True(red.apply());
+		}
+
+		// act runs inside the modal loop of the dialog that is opened next, at a timer's first tick.
+		static Timer whenShown(Action act) {
+			Timer t = new Timer { Interval = 100 };
+			t.Tick += (o, e) => { t.Stop(); t.Dispose(); act(); };
+			t.Start();
+			return t;
 		}
 
 		static Person person(Relatives rel, string name, string sex, int x, int y) {
@@ -93,6 +104,21 @@ namespace TelnoRia.Tests {
 			Assert.Null(rel.pers["P3"].get("FAMC"));
 			rel.undoredo.redo();
 			Assert.Equal("F1", rel.pers["P1"].getRef("FAMS"));
+			// A child edited to another person and then cancelled stays the child.
+			person(rel, "Paul /Green/", "M", 400, 300);
+			red.begin(rel.fams["F1"].Copy(), false, false);
+			Edit16 e = new Edit16(rel, red);
+			e.par = red.rec0;
+			e.set();
+			TestTree.call(e, "getChildEdit");
+			e.lstChilds.SelectedIndex = 0;
+			whenShown(() => {
+				e.chEdit.chCs.SelectedIndex = Array.FindIndex(e.toChoose, c => c.id == "P4");
+				TestTree.call(e.chEdit, "btn_Click", e.chEdit.bCanc, null);
+			});
+			TestTree.call(e, "btn_Click", e.bEdit, null);
+			Assert.Equal("P3", e.newChilds[0].rfr);
+			Assert.Equal(new[] { "F1" }, red.clones.Keys);
 		}
 
 		[Fact]
@@ -147,6 +173,85 @@ namespace TelnoRia.Tests {
 			red.begin(rel.pers["P2"].Copy(), false, false);
 			red.rec0.add("FAMC", "F9", null);
 			Assert.Equal(X.NmrOfParsCantBe, red.check());
+		}
+
+		// The date panel offers all thirteen months of the Hebrew and French calendars, and the
+		// Gregorian months when it has no calendar box.
+		[Fact]
+		public void DatePanelHasEveryMonth() {
+			DateEdit d = new DateEdit(true, true);
+			d.Date = "@#DHEBREW@ 3 ELL 5700";
+			Assert.Equal("@#DHEBREW@ 3 ELL 5700", d.Date);
+			d.chCal.SelectedIndex = 3;
+			Assert.Equal("COMP", d.chMonth.SelectedItem);
+			d.chCal.SelectedIndex = 0;
+			Assert.Null(d.Date);
+			DateEdit g = new DateEdit(false, false);
+			g.Date = "5 MAR 1900";
+			Assert.Equal("5 MAR 1900", g.Date);
+		}
+
+		// A date range without BET, BEF or AFT is refused with an error; the dialog stays open and
+		// the field keeps its date.
+		[Fact]
+		public void DateRangeNeedsItsKind() {
+			Relatives rel = TestTree.Main();
+			Edit9 ed = new Edit9(rel, rel.recEdit);
+			TextBox tf = new TextBox { Text = "12 MAR 1900" };
+			string error = null;
+			bool open = false;
+			Timer box = null;
+			whenShown(() => {
+				DateAdvanced da = Application.OpenForms.OfType<DateAdvanced>().Single();
+				da.cb83.Checked = true;
+				da.de84.Date = "1850";
+				box = whenShown(() => {
+					Form mb = Application.OpenForms.Cast<Form>().Last();
+					error = mb.Text;
+					mb.Close();
+				});
+				TestTree.call(da, "btn_Click", da.bOk, null);
+				open = da.Visible;
+				da.Close();
+			});
+			new DateAdvanced(rel, ed, tf);
+			box.Dispose(); // not fired when no error box opened
+			Assert.Equal(X.Error, error);
+			Assert.True(open);
+			Assert.Equal("12 MAR 1900", tf.Text);
+		}
+
+		// A role that is empty or only "(" opens as an empty free text.
+		[Fact]
+		public void EmptyRoleOpens() {
+			Relatives rel = TestTree.Main();
+			Person p = person(rel, "John /Smith/", "M", 100, 100);
+			Record role = p.add("SOUR", "S1", null).add("EVEN", null, "BIRT").add("ROLE", null, "(");
+			Edit12 e = new Edit12(rel, rel.recEdit);
+			e.rec = role;
+			Assert.True(e.set());
+			Assert.Equal("", e.tf.Text);
+			Assert.True(e.cb2.Checked);
+			role.val = null;
+			Assert.True(e.set());
+			Assert.Equal("", e.tf.Text);
+		}
+
+		// The colour typed in is the one saved, whether or not the dialog has been painted since.
+		[Fact]
+		public void TypedColourIsSaved() {
+			Relatives rel = TestTree.Main();
+			Person p = person(rel, "John /Smith/", "M", 100, 100);
+			Edit17 e = new Edit17(rel, rel.recEdit);
+			e.par = p;
+			e.rt = p.tmpl.get("_BG");
+			e.clear();
+			e.tfR.Text = "0";
+			e.tfG.Text = "128";
+			e.tfB.Text = "255";
+			Assert.True(e.edit());
+			Assert.Equal("0080FF", p.getVal("_BG"));
+			Assert.Equal(0x0080FF, p.bg);
 		}
 	}
 }

@@ -371,9 +371,21 @@ namespace TelnoRia.Properties {
             }
         }
         
+        internal static string ChooseAproxDateKind {
+            get {
+                return ResourceManager.GetString("ChooseAproxDateKind", resourceCulture);
+            }
+        }
+        
         internal static string ChooseCharset {
             get {
                 return ResourceManager.GetString("ChooseCharset", resourceCulture);
+            }
+        }
+        
+        internal static string ChooseDateRangeKind {
+            get {
+                return ResourceManager.GetString("ChooseDateRangeKind", resourceCulture);
             }
         }
         
