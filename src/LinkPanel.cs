@@ -195,8 +195,9 @@ namespace TelnoRia {
     }
 
     protected override void OnSizeChanged (EventArgs e) {
-      // Forces a repaint on resize so the shaded area follows the new width and the position of
-      // the format box.
+      // The base lays out the anchored children; the repaint makes the shaded area follow the new
+      // width and the position of the format box.
+      base.OnSizeChanged (e);
       Invalidate ();
     }
 

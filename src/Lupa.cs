@@ -95,9 +95,8 @@ namespace TelnoRia {
       U.LineTo(hdc, w, h+6);
       U.MoveToEx(hdc, w-5, h, (IntPtr)0);
       U.LineTo(hdc, w+6, h);
-      // The HDC must be released before the Graphics is used again.
+      // The HDC must be released before the Graphics is used again; it belongs to the caller.
       g.ReleaseHdc();
-      g.Dispose();
     }
 
     protected override void OnMouseDown(MouseEventArgs e) {

@@ -138,9 +138,8 @@ internal class PedCanvas : Control
         U.SetTextAlign(hdc, 6);                     //TA_CENTER
         // Below scale 0.5, a zero font tells the drawing code to skip text.
         paintTree(hdc, k, k > 0.5 ? fnt : IntPtr.Zero);
-        // The HDC must be released before g is used again.
+        // The HDC must be released before g is used again; g itself belongs to the caller.
         g.ReleaseHdc();
-        g.Dispose();
     }
 
     internal void paintTree(IntPtr hdc, float k, IntPtr font)
@@ -217,6 +216,13 @@ internal class PedCanvas : Control
             p.drawPer(hdc, font);
         foreach (Struct p in ped.sibl)
             p.drawPer(hdc, font);
+    }
+
+    // The rotated font is this canvas's own GDI object.
+    protected override void Dispose(bool disposing)
+    {
+        U.DeleteObject(font90);
+        base.Dispose(disposing);
     }
 }
 }

@@ -186,11 +186,15 @@ class Pedigree : Form {
             return;
         }
         if (src == bBack || src == bForw) {
-            // The Back and Forw buttons are turned off at the ends in set, so histInd stays inside
-            // the history list.
+            // The Back and Forw buttons are turned off at the ends, so histInd stays inside the
+            // history list: by set, or below when a person since deleted from the data clears the
+            // chart.
             histInd += src == bBack ? -1 : 1;
             spouse = null;
-            set(pers[history[histInd]], false);
+            rel.pers.TryGetValue(history[histInd], out Person hp);
+            set(hp, false);
+            bBack.Enabled = histInd > 0;
+            bForw.Enabled = histInd < history.Count - 1;
         }
     }
 
@@ -234,16 +238,20 @@ class Pedigree : Form {
         pers = rel.pers;
         fams = rel.fams;
         // The Person passed in may be an old object. It is looked up again by id in the current
-        // data after an edit.
-        person = pers[p.id];
+        // data after an edit, and the chart is laid out from the one found; a person no longer in
+        // the data clears the chart.
+        pers.TryGetValue(p.id, out person);
         if (person == null) {
             reset();
+            Cursor = Cursors.Default;
             return;
         }
+        p = person;
         Text = rel.perToString(person, 5, null);
         int LEN = history.Count;
         // Going to a new person while in the middle of the history appends after the end instead
-        // of cutting the forward entries. The same person twice at the end is not recorded again.
+        // of cutting the forward entries, and the index moves to that new last entry. The same
+        // person twice at the end is not recorded again.
         if (changeHistory) {
             spouse = null;
             if (LEN == 0) history.Add(p.id);
@@ -254,7 +262,7 @@ class Pedigree : Form {
                 }
             } else {
                 history.Add(p.id);
-                ++histInd;
+                histInd = LEN;
             }
         }
         bBack.Enabled = histInd > 0;

@@ -120,8 +120,9 @@ namespace TelnoRia {
         if (fileD.ShowDialog() != DialogResult.OK) return;
         rel.checkFrames(true);
         string fName = fileD.FileName;
-        // The extension is appended when the typed name lacks it, so "tree" becomes "tree.rel".
-        if (!fName.EndsWith(".rel")) fName += ".rel";
+        // The extension is appended when the typed name lacks it in any case, so "tree" becomes
+        // "tree.rel" and "tree.REL" stays.
+        if (!fName.EndsWith(".rel", StringComparison.OrdinalIgnoreCase)) fName += ".rel";
         Cursor = Cursors.WaitCursor;
         // In mode 1 the chart is switched to mode 0 and redrawn first, so the positions copied
         // below come from the mode 0 layout.

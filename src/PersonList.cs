@@ -299,7 +299,7 @@ namespace TelnoRia {
         // Clan.
         case 2:
           // A family no longer in the file clears famId and keeps the previous list.
-          if (rel.fams.ContainsKey(famId))
+          if (famId != null && rel.fams.ContainsKey(famId))
             list = rel.fams[famId].getMembers(rel.pers);
           else
             famId = null;

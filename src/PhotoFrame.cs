@@ -68,9 +68,8 @@ namespace TelnoRia
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             ListViewItem  item = GetItemAt(e.X, e.Y);
-            // GetItemAt returns null when the click lands on empty space, so this line needs a hit
-            // item.
-            if( item.Tag != null)
+            // GetItemAt returns null when the click lands on empty space.
+            if( item != null && item.Tag != null)
                 Process.Start( (string) item.Tag);
         }
 
@@ -137,19 +136,23 @@ namespace TelnoRia
                             {
                                 filepath = netImages[link[2]];     
                                 
-                                // Unlike the other branches this is not wrapped in try, so a
-                                // cached temp file that has since gone missing or become
-                                // unreadable throws out of show.
-                                Image img = Image.FromFile(filepath, true);
-                                img = resize(img);
-                                imgCash.Images.Add(link[2], img);      
+                                // A cached temp file that has since gone missing or become
+                                // unreadable shows as not found.
+                                try
+                                {
+                                    Image img = Image.FromFile(filepath, true);
+                                    img = resize(img);
+                                    imgCash.Images.Add(link[2], img);      
+                                    succes = true;
+                                }
+                                catch { }
                             }
                             else
                             {
                                 // The placeholder goes in under the URL key now, and setThumb
                                 // later swaps it out on the UI thread once the download finishes.
                                 imgCash.Images.Add(link[2], imgLoading);
-                                new Thread(load).Start(link[2]);
+                                new Thread(() => load(link[2], link[0])).Start();
                             }
                             break;
 
@@ -222,8 +225,8 @@ namespace TelnoRia
                     // add exactly one image under link[2].
                     ListViewItem itm = new ListViewItem(link[1], link[2]);
                     itm.ToolTipText = link[3];
-                    // For network links succes stays false here, so the Tag is set later by
-                    // setThumb after the download finishes.
+                    // For a network link still downloading succes stays false here, so the Tag
+                    // is set later by setThumb after the download finishes.
                     itm.Tag = succes && hasImageExtension(filepath) ? filepath : null;
 
                     Items.Add(itm);
@@ -256,15 +259,15 @@ namespace TelnoRia
         }
 
         /// <summary>
-        /// Runs on the UI thread via CALL_SAFE. It records the URL to file mapping, replaces the
-        /// loading placeholder, and makes the item openable.
+        /// Runs on the UI thread via CALL_SAFE. Once the file loads as an image it records the URL
+        /// to file mapping, replaces the loading placeholder, and makes the item openable.
         /// </summary>
         void setThumb(string url, string file)
         {
+            Image img = Image.FromFile(file, true);
              if( !netImages.ContainsKey(url))
                 netImages.Add(url, file);
             
-            Image img = Image.FromFile(file, true);
             imgCash.Images.RemoveByKey(url);
             int index = imgCash.Images.IndexOfKey(url);
             if (index >= 0)
@@ -284,7 +287,7 @@ namespace TelnoRia
         /// CALL_SAFE. If the download fails, the temp file is deleted and a not-found thumbnail is
         /// shown.
         /// </summary>
-        void load(object url)
+        void load(object url, string ext)
         {
             Stream objStream = null;
             BinaryWriter objBinary = null;
@@ -312,6 +315,10 @@ namespace TelnoRia
                 // would still be locked.
                 objBinary.Dispose();
                 objBinary = null;
+                // The copy takes the link's picture extension (tmp1A2B.tmp.png), so a double-click
+                // opens it with the program for pictures.
+                File.Move(tempFile, tempFile + "." + ext);
+                tempFile += "." + ext;
 
                 U.CALL_SAFE(this, () => setThumb( (string) url, tempFile ));
             }

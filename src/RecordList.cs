@@ -25,6 +25,8 @@ namespace TelnoRia
         internal   List<Record>  refs;
         internal   Record        refRec;
         internal   int           oldInd = -1;
+        // The window after this one in the clipboard viewer chain, or zero for none.
+        IntPtr                   nextViewer;
 
         internal   RecordList  (Relatives rel)
         {
@@ -138,16 +140,35 @@ namespace TelnoRia
             dicRecs = new Dictionary<object, Record>();
             // Registers this form in the clipboard viewer chain, so WndProc hears of every
             // clipboard change and can keep the Paste button current.
-            U.SetClipboardViewer(Handle);
+            nextViewer = U.SetClipboardViewer(Handle);
         }
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
             // 776 is WM_DRAWCLIPBOARD, sent to each window in the clipboard viewer chain
             // registered in the constructor. Paste stays enabled only when the clipboard holds
-            // "Relatives" data that carries no persons.
+            // "Relatives" data that carries no persons. The message goes on to the next viewer.
             if (m.Msg == 776)
+            {
                 bPaste.Enabled = Clipboard.ContainsData("Relatives") && (Clipboard.GetData("Relatives") as ThreeOne).persons.Count == 0;
+                if (nextViewer != IntPtr.Zero)
+                    U.SendMessage(nextViewer, m.Msg, m.WParam, m.LParam);
+            }
+            // 781 is WM_CHANGECBCHAIN: the viewer in WParam leaves the chain and LParam follows it.
+            else if (m.Msg == 781)
+            {
+                if (m.WParam == nextViewer)
+                    nextViewer = m.LParam;
+                else if (nextViewer != IntPtr.Zero)
+                    U.SendMessage(nextViewer, m.Msg, m.WParam, m.LParam);
+            }
+        }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            // Leaves the clipboard viewer chain, handing this window's place to the next viewer.
+            U.ChangeClipboardChain(Handle, nextViewer);
+            base.OnHandleDestroyed(e);
         }
 
         /// <summary>
@@ -172,7 +193,12 @@ namespace TelnoRia
         {
             // An owned form stays above its owner, so clearing Owner is what ends "always on top".
             Owner = cbOnTop.Checked ? rel : null;
-            if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
+            if (Owner == null)
+            {
+                RecreateHandle(); // Mono hides a shown window whose Owner is cleared
+                // The new window takes the old one's place in the clipboard viewer chain.
+                nextViewer = U.SetClipboardViewer(Handle);
+            }
         }
 
 

@@ -302,8 +302,8 @@ namespace TelnoRia {
                 Claster cl0 = cl1[i - 1];
                 // Free clusters between two placed neighbours are spread evenly over the x
                 // distance from the left neighbour to the next placed cluster, stepping by f from
-                // the left neighbour's pos.
-                f = (cl1[j].x - cl0.x) / (j - i);
+                // the left neighbour's pos; j - i clusters leave j - i + 1 gaps.
+                f = (cl1[j].x - cl0.x) / (j - i + 1);
                 y = cl0.pos;
                 for (int n = i; n < j; n++) {
                   clj = cl1[n];
@@ -439,7 +439,7 @@ namespace TelnoRia {
                 }
               } else { // [x]...[x...x]
                 Claster cl0 = cl2[i - 1];
-                f = (cl2[j].x - cl0.x) / (j - i);
+                f = (cl2[j].x - cl0.x) / (j - i + 1);
                 y = cl0.pos;
                 for (int n = i; n < j; n++) {
                   clj = cl2[n];

@@ -113,6 +113,7 @@ internal class TabPanel : Panel {
 				GraphicsPath gp = new GraphicsPath(tabs, bs);
 				gr.FillPath(Brushes.LightGray, gp);
 				gr.DrawPath(Pens.DarkGray, gp);
+				gp.Dispose();
 				string htag = (string)p.Tag;
 				gr.DrawString(htag, Font, Brushes.Black, 
 														x - lens[i] + 10, y + 4);
@@ -136,8 +137,11 @@ internal class TabPanel : Panel {
 		gr.DrawPath(Pens.DarkGray, gcp);
 		gr.DrawPath(Pens.DarkGray, gTab);
 		br.Dispose();
-		// Throws if no page is selected, and the tab stays unpainted when nPages is 0.
-		gr.DrawString((string)SelectedPage.Tag, Font, Brushes.Black, right + 10, y + 4);
+		gcp.Dispose();
+		gTab.Dispose();
+		// With no pages there is no selected page and no tab label.
+		if (SelectedPage != null)
+			gr.DrawString((string)SelectedPage.Tag, Font, Brushes.Black, right + 10, y + 4);
 	}//protected override void OnPaint(PaintEventArgs e)
 }//internal class TabPanel : Panel {
 }

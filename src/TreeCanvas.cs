@@ -153,10 +153,10 @@ internal class TreeCanvas : Control
       // ← 25  ↑ 26  → 27  ↓ 28  Delete 2E
       if ((code >= 0x25 && code <= 0x28) || code == 0x2e)
       {
-         // Step in tree units, so on screen it is about 1, 10 or 100 pixels at any zoom; at k
-         // above 1 the Control step truncates to 0 and the box does not move.
-         int d = (int)((ModifierKeys == Keys.Control ? 1 :
-                        ModifierKeys == Keys.Shift ? 100 : 10) / k);
+         // Step in tree units, so on screen it is about 1, 10 or 100 pixels at any zoom; it is at
+         // least 1, so at k above 1 the Control step still moves the box.
+         int d = Math.Max(1, (int)((ModifierKeys == Keys.Control ? 1 :
+                        ModifierKeys == Keys.Shift ? 100 : 10) / k));
          switch (code)
          {
             case 0x26:
@@ -217,7 +217,7 @@ internal class TreeCanvas : Control
                     true, k > 0.5 ? fnt : (nint)0,
                     true, sX, sY, Width, Height);
       //
-      g.ReleaseHdc(); g.Dispose();
+      g.ReleaseHdc();
    }
    //
    internal void reset()

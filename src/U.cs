@@ -39,6 +39,7 @@ namespace TelnoRia {
     [DllImport("user32.dll")] internal static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
     [DllImport("user32.dll")] internal static extern IntPtr WindowFromPoint(Point p);
     [DllImport("user32.dll")] internal static extern IntPtr SetClipboardViewer(IntPtr hWndNewViewer);
+    [DllImport("user32.dll")] internal static extern bool ChangeClipboardChain(IntPtr hWndRemove, IntPtr hWndNewNext);
 
     internal const int GM_ADVANCED=2, DC_PEN=19, HOLLOW_BRUSH=5, WM_MOUSEWHEEL=0x20A, BLACK=0;
     internal enum TextAlignMask:uint { TA_CENTER=6 }

@@ -3,10 +3,8 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace TelnoRia.Tests {
@@ -54,23 +52,10 @@ namespace TelnoRia.Tests {
 			string dir = TempDir();
 			string rf = Path.Combine(dir, "tree.rel");
 			Assert.True(Tree().saveFile(rf));
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint) free.LocalEndpoint).Port;
-			free.Stop();
-			HttpListener http = new HttpListener();
-			http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			http.Start();
-			new Thread(() => {
-				HttpListenerContext c = http.GetContext();
-				byte[] b = File.ReadAllBytes(rf);
-				c.Response.ContentLength64 = b.Length;
-				c.Response.OutputStream.Write(b, 0, b.Length);
-				c.Response.Close();
-			}).Start();
+			HttpListener http = TestTree.Serve(path => File.ReadAllBytes(rf));
 			try {
 				Relatives rel = TestTree.Main();
-				Uri url = new Uri("http://127.0.0.1:" + port + "/tree.rel");
+				Uri url = new Uri(http.Prefixes.Single() + "tree.rel");
 				FileInfo copy = new FileLoader(rel).load(url);
 				Assert.True(rel.openFile(url.ToString(), copy.FullName, null));
 				Assert.Equal(new[] { "I1", "I2", "I3" }, rel.pers.Keys);

@@ -1,7 +1,11 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace TelnoRia.Tests {
@@ -59,6 +63,56 @@ namespace TelnoRia.Tests {
 			} finally {
 				ifr.Dispose();
 				rel.Dispose();
+				File.Delete(img);
+			}
+		}
+
+		static byte[] bytes(Image i) {
+			using (MemoryStream ms = new MemoryStream()) {
+				i.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+				return ms.ToArray();
+			}
+		}
+
+		// Runs the window's messages, and so the downloads' calls, until done or 20 s have passed.
+		static void pump(Func<bool> done) {
+			for (DateTime end = DateTime.Now.AddSeconds(20); !done() && DateTime.Now < end; Thread.Sleep(20))
+				Application.DoEvents();
+		}
+
+		// Pictures from a web server: a picture is kept under its own extension, so a double-click
+		// can open it; a page that is no picture, and a kept copy since deleted, show as not found
+		// at the next redraw. A double-click beside the pictures does nothing.
+		[Fact]
+		public void NetworkPicturesShowAndOpen() {
+			string img = png();
+			HttpListener http = TestTree.Serve(path => path == "/a.png" ? File.ReadAllBytes(img) : Encoding.ASCII.GetBytes("<html>Not found</html>"));
+			string a = http.Prefixes.Single() + "a.png", b = http.Prefixes.Single() + "b.png";
+			Relatives rel = tree(a);
+			Record o = rel.pers["I1"].add("OBJE", null, null);
+			o.add("FORM", null, "png");
+			o.add("FILE", null, b);
+			InfoFrame ifr = new InfoFrame(rel);
+			try {
+				ifr.show(rel, rel.pers["I1"]);
+				ifr.pf.Visible = true;
+				ImageList.ImageCollection imgs = ifr.pf.imgCash.Images;
+				byte[] loading = bytes(imgs[b]);
+				Func<bool> done = () => PhotoFrame.netImages.ContainsKey(a) && !bytes(imgs[b]).SequenceEqual(loading);
+				pump(done);
+				string file = PhotoFrame.netImages[a];
+				Assert.Equal(".png", Path.GetExtension(file));
+				Assert.Equal(file, ifr.pf.Items[0].Tag);
+				Assert.False(PhotoFrame.netImages.ContainsKey(b));
+				File.Delete(file);
+				ifr.update();
+				pump(done);
+				Assert.Null(ifr.pf.Items[0].Tag);
+				TestTree.call(ifr.pf, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 300, 400, 0));
+			} finally {
+				ifr.Dispose();
+				rel.Dispose();
+				http.Stop();
 				File.Delete(img);
 			}
 		}

@@ -57,6 +57,17 @@ namespace TelnoRia.Tests {
 			Assert.Equal("Jonathan", rel.pers["P1"].name);
 		}
 
+		// The page of a link: its fields and buttons follow the window's width.
+		[Fact]
+		public void LinkPageFieldsFollowTheWidth() {
+			Relatives rel = TestTree.Main();
+			Edit22 page = new Edit22(rel, rel.recEdit);
+			int right = page.bBrowse.Right, width = page.tfURL.Width;
+			page.Width += 100;
+			Assert.Equal(right + 100, page.bBrowse.Right);
+			Assert.Equal(width + 100, page.tfURL.Width);
+		}
+
 		// The change stamp of Settings: the date only (1), the date and time (2).
 		[Fact]
 		public void ChangeStampFollowsTheSetting() {

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace TelnoRia.Tests {
@@ -49,6 +52,30 @@ namespace TelnoRia.Tests {
 
 		internal static object call(object o, string method, params object[] args) {
 			return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+		}
+
+		// A web server on a free local port that answers every request with page(path) until it
+		// is stopped; its one prefix is "http://127.0.0.1:port/".
+		internal static HttpListener Serve(Func<string, byte[]> page) {
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint) free.LocalEndpoint).Port;
+			free.Stop();
+			HttpListener http = new HttpListener();
+			http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			http.Start();
+			new Thread(() => {
+				try {
+					while (true) {
+						HttpListenerContext c = http.GetContext();
+						byte[] b = page(c.Request.Url.AbsolutePath);
+						c.Response.ContentLength64 = b.Length;
+						c.Response.OutputStream.Write(b, 0, b.Length);
+						c.Response.Close();
+					}
+				} catch (Exception) {} // stopped
+			}) { IsBackground = true }.Start();
+			return http;
 		}
 	}
 }

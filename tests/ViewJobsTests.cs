@@ -192,6 +192,51 @@ namespace TelnoRia.Tests {
 			Assert.True(ped.IsDisposed);
 		}
 
+		// Back, then another person's pedigree: he is the last in the history, Forward is off and
+		// Back goes to the one before him. An edit of the shown person is laid out from the edited
+		// record; when he is deleted the window is cleared, and so is a step back to him, which
+		// sets Back and Forward for where it stands.
+		[Fact]
+		public void PedigreeHistoryEditAndDeletion() {
+			Relatives rel = tree();
+			popup(rel, "mPopPed", "I6");
+			popup(rel, "mPopPed", "I3");
+			Pedigree ped = rel.pedigree;
+			TestTree.call(ped, "button_Click", ped.bBack, null);
+			Assert.Same(rel.pers["I6"], ped.person);
+			popup(rel, "mPopPed", "I1");
+			Assert.False(ped.bForw.Enabled);
+			TestTree.call(ped, "button_Click", ped.bBack, null);
+			Assert.Same(rel.pers["I3"], ped.person);
+			RecEditor red = rel.recEdit;
+			red.begin(rel.pers["I3"].Copy(), false, false);
+			red.rec0.get("NAME").val = "Carlton /Stone/";
+			Assert.Null(red.check());
+			Assert.True(red.apply());
+			Assert.Same(rel.pers["I3"], ped.anc.per);
+			rel.delete(rel.pers["I3"]);
+			Assert.Null(ped.person);
+			TestTree.call(ped, "button_Click", ped.bForw, null);
+			Assert.Same(rel.pers["I1"], ped.person);
+			TestTree.call(ped, "button_Click", ped.bBack, null);
+			Assert.Null(ped.person);
+			Assert.True(ped.bForw.Enabled);
+			rel.delete(rel.pers["I1"]);
+			TestTree.call(ped, "button_Click", ped.bForw, null);
+			Assert.False(ped.bForw.Enabled);
+		}
+
+		// The members list of a family stays through the family's removal and later changes.
+		[Fact]
+		public void MembersListOutlivesItsFamily() {
+			Relatives rel = tree();
+			rel.persList.show(null, rel.fams["F2"]);
+			Assert.Equal(4, rel.persList.lstPers.Items.Count);
+			foreach (string id in new[] { "I5", "I6", "I7", "I4" }) rel.delete(rel.pers[id]);
+			Assert.False(rel.fams.ContainsKey("F2")); // Carl was left alone in it
+			Assert.Null(rel.persList.famId);
+		}
+
 		// "Place above children" puts the box centred 60 above the top of its children; "Place
 		// below parents" centred 60 below the lowest parent. Each is a change of the tree, whose
 		// size is taken anew (Eva was the rightmost box).

@@ -1,6 +1,6 @@
 /* Stand-in for Windows' user32.dll under Mono on Linux (mapped in src/App.config).
-   It exports only what U declares: SendMessageA, WindowFromPoint, GetWindowRect and
-   SetClipboardViewer. Under Mono's X11 driver an HWND is the control's X window; SendMessage is
+   It exports only what U declares: SendMessageA, WindowFromPoint, GetWindowRect,
+   SetClipboardViewer and ChangeClipboardChain. Under Mono's X11 driver an HWND is the control's X window; SendMessage is
    passed to Mono's own System.Windows.Forms.XplatUI.SendMessage so it reaches the control's WndProc. */
 #include <dlfcn.h>
 
@@ -90,4 +90,10 @@ P SendMessageA(P h, int msg, P wp, P lp)
 P SetClipboardViewer(P h)
 {
 	return 0;
+}
+
+/* and so no chain to leave */
+int ChangeClipboardChain(P h, P next)
+{
+	return 1;
 }
