@@ -139,19 +139,14 @@ namespace TelnoRia.Tests {
 			Relatives rel = TestTree.Main();
 			string mess = string.Join(" ", Enumerable.Repeat(X.SiblOrHW, 6));
 			Rectangle text = Rectangle.Empty, button = Rectangle.Empty, client = Rectangle.Empty;
-			Timer t = new Timer { Interval = 50 };
-			t.Tick += delegate {
-				MessBox b = Application.OpenForms.OfType<MessBox>().FirstOrDefault();
-				if (b == null) return;
-				t.Stop();
+			whenShown(() => {
+				MessBox b = Application.OpenForms.OfType<MessBox>().Single();
 				text = b.Controls.OfType<Label>().First().Bounds;
 				button = ((Button) TestTree.get(b, "b2")).Bounds;
 				client = b.ClientRectangle;
 				((Button) TestTree.get(b, "b2")).PerformClick();
-			};
-			t.Start();
+			});
 			Assert.Equal(X.Sibls, new MessBox(rel, X.HusbAndWife, X.Sibls, mess, X.NewFamFromSel).result);
-			t.Dispose();
 			Assert.True(text.Bottom <= button.Top, text + " over " + button);
 			Assert.True(button.Bottom <= client.Bottom, button + " out of " + client);
 		}
