@@ -130,8 +130,9 @@ namespace TelnoRia
       while (true)
       {
         if (j < 0)
-        {
-          iseof = true;
+        { // end of file: the line read so far is the last one, bb.pos on its last byte as below
+          iseof = bb.pos == 0;
+          bb.pos--;
           break;
         }
         if (j != 13 && j != 10)

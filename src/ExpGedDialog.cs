@@ -255,9 +255,11 @@ namespace TelnoRia {
             subm = new Record(null, id, "SUBM");
             subm.add("NAME", null, nm);
           } else if (submName == null) {
-            // The stored SUBM record exists but has no NAME. A copy gets the typed name, so the
-            // database record is left unchanged and only the exported file carries the name.
-            subm = rel.records[subm.rfr].Copy();
+            // The stored SUBM record has no NAME, or the header points to no stored record. A copy
+            // (or a new record with the header's id) gets the typed name, so the database record is
+            // left unchanged and only the exported file carries the name.
+            subm = rel.records.ContainsKey(subm.rfr) ? rel.records[subm.rfr].Copy() :
+              new Record(null, subm.rfr, "SUBM");
             subm.add("NAME", null, nm);
           }
         } else if (cbRec != null && cbRec.Checked) {
@@ -278,15 +280,18 @@ namespace TelnoRia {
           SaveFileDialog dlg = new SaveFileDialog();
           dlg.Title = X.ExportToGEDCOM;
           dlg.FileName = rel.fileName == null ? "*.ged" :
-            rel.fileName.Substring(0, rel.fileName.LastIndexOf('.')) +
+            Path.GetFileNameWithoutExtension(rel.fileName) +
             (cbSel.Checked ? "_selection" : "") + ".ged";
           if (rel.fileDir != null) dlg.InitialDirectory = rel.fileDir;
-          // If the save dialog is cancelled, this returns without disposing, so the export dialog
-          // stays open.
+          // If the save dialog is cancelled, this returns without closing, so the export dialog
+          // stays open; subm is again the header's, as the next click expects.
           if (dlg.ShowDialog(this) != DialogResult.OK) {
+            dlg.Dispose();
+            subm = rel.head.get("SUBM");
             return;
           }
           fileName = dlg.FileName;
+          dlg.Dispose();
         }
         bool success = cbSel.Checked ?
           writeGedcomSel(fileName, subm, charset) : writeGedcom(fileName, subm, charset);

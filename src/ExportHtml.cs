@@ -151,8 +151,11 @@ namespace TelnoRia {
       }
       else {
         // With no match, falls back to the system default encoding's display name; if that name is
-        // not in the list, nothing is selected.
+        // not in the list either, the first entry is selected.
         chEnc.SelectedItem = Encoding.Default.EncodingName;
+        if(chEnc.SelectedIndex < 0) {
+          chEnc.SelectedIndex = 0;
+        }
       }
       chEnc.Location = new Point(x, y);
       x += chEnc.Width + 10;
@@ -212,18 +215,20 @@ namespace TelnoRia {
         dialog.Title = Resources.SaveAs_;
         // Suggests the database file name with its last extension swapped for ".html", or "*.html"
         // when the database has no file name.
-        dialog.FileName = (rel.fileName == null? "*": rel.fileName.Substring(0, rel.fileName.LastIndexOf('.'))) + ".html";
+        dialog.FileName = (rel.fileName == null? "*": Path.GetFileNameWithoutExtension(rel.fileName)) + ".html";
         if(rel.fileDir != null) {
           dialog.InitialDirectory = rel.fileDir;
         }
         DialogResult r = dialog.ShowDialog(this);
         if(r != DialogResult.OK) {
+          dialog.Dispose();
           return;
         }
         // Keeps the name and folder apart because the many-files mode derives the "<name>_files"
         // folder from them.
         fileName = Path.GetFileNameWithoutExtension(dialog.FileName);
         dirName = Path.GetDirectoryName(dialog.FileName);
+        dialog.Dispose();
 
         // Options are copied into fields before the thread starts, so the writer never reads the
         // controls from another thread.
@@ -333,7 +338,7 @@ namespace TelnoRia {
             sb.Append("<a href=\"").Append(fdir).Append('/').Append(p.id).Append(".html\">");
           }
         }
-        sb.Append(rel.perToString(p, 7, null));
+        sb.Append(HtmlClean(rel.perToString(p, 7, null)));
         if(info_any) {
           sb.Append("</a>");
         }
@@ -358,7 +363,7 @@ namespace TelnoRia {
             sb.Append("<a href=\"").Append(fdir).Append('/').Append(f.id).Append(".html\">");
           }
         }
-        sb.Append(rel.famToString(f, 0, null));
+        sb.Append(HtmlClean(rel.famToString(f, 0, null)));
         if(info_any) {
           sb.Append("</a>");
         }
@@ -382,7 +387,7 @@ namespace TelnoRia {
         else {
           sb.Append("<a href=\"").Append(fdir).Append('/').Append(r.id).Append(".html\">");
         }
-        sb.Append("<b>").Append(r.tmpl.def).Append(":</b> ").Append(r.val == null ? r.id : HtmlClean(SHORT_OF(r.val, 80)));
+        sb.Append("<b>").Append(HtmlClean(r.tmpl.def)).Append(":</b> ").Append(r.val == null ? r.id : HtmlClean(SHORT_OF(r.val, 80)));
         sb.Append("</a></li>\r\n");
       }
       sb.Append("</ol>");

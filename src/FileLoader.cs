@@ -49,6 +49,7 @@ namespace TelnoRia
                 });
                 inp = resp.GetResponseStream();
                 string f = Path.GetTempFileName();
+                file = new FileInfo(f); // deleted below if the download fails
                 o = new BinaryWriter(new FileStream(f, FileMode.Open, FileAccess.Write));
                 byte[] buf = new byte[2048];
                 int n = inp.Read(buf, 0, 2048);
@@ -66,6 +67,7 @@ namespace TelnoRia
                 file = new FileInfo(f);
                 file.Attributes = FileAttributes.Temporary;
             } catch (Exception ex) {
+                if (o != null) o.Dispose();
                 U.CALL_SAFE(progress, delegate { progress.Close(); });
                 U.CALL_SAFE((Control)rel, delegate { rel.showMess(string.Format(Resources.ErrLoadNetFile, ex.Message),
                     Resources.Error, MessageBoxButtons.OK); });
@@ -88,6 +90,7 @@ namespace TelnoRia
             if (cash.ContainsKey(ur))
                 return cash[ur];
             url = ur;
+            file = null;
             progress = new Progress(rel);
             rel.tc.Cursor = Cursors.WaitCursor;
             new Thread(run).Start();
@@ -95,8 +98,11 @@ namespace TelnoRia
             // when the code below reads it.
             progress.ShowDialog();
             rel.tc.Cursor = Cursors.Default;
-            // A cancelled download returns null and is not cached.
-            if (progress.stop) return null;
+            // A cancelled download returns null and is not cached; its partial file is deleted.
+            if (progress.stop) {
+                if (file != null) file.Delete();
+                return null;
+            }
             if (file != null)
                 cash.Add(ur, file);
             return file;

@@ -291,8 +291,13 @@ namespace TelnoRia
 
             // получим "новые" записи о вышеописанных элементах
             ICollection<Record> ilr = records.Values;
-            // Records collected above were cloned after the family removal, so their links to
-            // removed families still need marking here.
+            // Records collected above were cloned after the renumbering and the family removal, so
+            // their links to persons and families get the new ids here, and links to removed
+            // families are marked.
+            foreach (Record r in ilr)
+            {
+                renumRefs(r, old_new);
+            }
             if (rem_c > 0)
             {
                 // если были удалены записи о семьях, то помечаем ссылки на них как неверные
@@ -458,6 +463,25 @@ namespace TelnoRia
                 foreach (Record r in rec.recs)
                 {
                     markEmptyRefs(rel, r, old_new);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives a link of rec or its subrecords to a person or family of rel the new id from
+        /// old_new, or the "*пусто*" marker when that person or family is not in the selection.
+        /// </summary>
+        private void renumRefs(Record rec, Dictionary<String, String> old_new)
+        {
+            if (rec.rfr != null && (rel.pers.ContainsKey(rec.rfr) || rel.fams.ContainsKey(rec.rfr)))
+            {
+                rec.rfr = old_new.ContainsKey(rec.rfr) ? old_new[rec.rfr] : "*пусто*";
+            }
+            if (rec.recs != null)
+            {
+                foreach (Record r in rec.recs)
+                {
+                    renumRefs(r, old_new);
                 }
             }
         }

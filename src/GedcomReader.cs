@@ -411,10 +411,18 @@ namespace TelnoRia
           string pref = ids[m].Substring(0, p);
           int q = Convert.ToInt32(ids[m].Substring(p + NEW_ID.Length));
           string first = pref + q;
+          // A duplicate's ID that createRec put into duplicates may have been taken by a later
+          // record; the list then gets the ID chosen here.
+          List<string> dl = duplicates.Values.FirstOrDefault(l => l.Contains(first));
+          int k = dl == null ? -1 : dl.IndexOf(first);
           while (records.ContainsKey(first))
           {
             q++;
             first = pref + q;
+          }
+          if (k >= 0)
+          {
+            dl[k] = first;
           }
           records.Remove(ids[m]);
           rec.id = first;
@@ -879,8 +887,10 @@ namespace TelnoRia
                 switch (r.tmpl.edit)
                 {
                   case 1:
+                    // A family already linked by another FAMS of this person is not taken again.
                     Family spouseFam = fams.Values.FirstOrDefault(f =>
-                      rec0.id.Equals(f.get("HUSB")?.rfr) || rec0.id.Equals(f.get("WIFE")?.rfr));
+                      rec0.getAll("FAMS").All(fs => !f.id.Equals(fs.rfr)) &&
+                      (rec0.id.Equals(f.get("HUSB")?.rfr) || rec0.id.Equals(f.get("WIFE")?.rfr)));
                     if (spouseFam != null)
                     {
                       if (rec0.id.Equals(spouseFam.get("HUSB")?.rfr))
@@ -1042,7 +1052,7 @@ namespace TelnoRia
               // counted in remEmpNbr.
               if (rec.val != null || rec.rfr != null)
               {
-                break;
+                return false;
               }
               return true;
             }

@@ -90,7 +90,8 @@ namespace TelnoRia {
     }
 
     /// <summary>
-    /// The prefix is one byte. Characters outside ASCII are encoded by Encoding.ASCII as '?'.
+    /// The prefix is one byte, so only the first 255 characters are written. Characters outside
+    /// ASCII are encoded by Encoding.ASCII as '?'.
     /// </summary>
     public void WriteASCII(string s) {
       if (s==null || s.Length==0) {
@@ -98,8 +99,9 @@ namespace TelnoRia {
         return;
       }
       byte[] a=Encoding.ASCII.GetBytes(s);
-			Write((byte)a.Length);
-      Write(a);
+      int n=Math.Min(a.Length, 255);
+			Write((byte)n);
+      Write(a, 0, n);
     }
   }
 }

@@ -240,7 +240,7 @@ namespace TelnoRia {
 
       if ((what&2)==2) {//sex
         string s=getVal("SEX");
-        sex=(s!=null)?s[0]:'U';
+        sex=(s!=null && s.Length>0)?s[0]:'U';
       }
 
       if ((what&4)==4) {//dates

@@ -181,9 +181,10 @@ namespace TelnoRia {
 				if (prop.ContainsKey("bgcolor")) //set background color
 					U.BG_CLR = U.COLOR(prop["bgcolor"]);
 			} catch {} // cause BROWN is default
-			if (prop.ContainsKey("chan_stamp")) { //set stamp policy
-				U.CHAN_STAMP = Convert.ToInt32(prop["chan_stamp"]);
-			}
+			try {
+				if (prop.ContainsKey("chan_stamp")) //set stamp policy
+					U.CHAN_STAMP = Convert.ToInt32(prop["chan_stamp"]);
+			} catch {} // cause no change stamp is default
 			if (U.CHAN_STAMP > 2)
 				U.CHAN_STAMP = 2;
 			else if (U.CHAN_STAMP < 0)
@@ -2691,8 +2692,8 @@ namespace TelnoRia {
 			MBinaryWriter dout = null;
 			// try
 			try {
-				// dout = MBinaryWriter(FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
-				dout = new MBinaryWriter(new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write));
+				// dout = MBinaryWriter(FileStream(path, FileMode.Create, FileAccess.Write))
+				dout = new MBinaryWriter(new FileStream(path, FileMode.Create, FileAccess.Write));
 				// dout.Write(file signature)
 				dout.Write(Encoding.GetEncoding(1252).GetBytes("Relatives©A.Pritator-1998"));
 				// dout.Write((byte) 5)
@@ -2845,8 +2846,8 @@ namespace TelnoRia {
 			MBinaryWriter dout = null;
 			// try
 			try {
-				// dout = MBinaryWriter(FileStream(sp, FileMode.OpenOrCreate, FileAccess.Write))
-				dout = new MBinaryWriter(new FileStream(sp, FileMode.OpenOrCreate, FileAccess.Write));
+				// dout = MBinaryWriter(FileStream(sp, FileMode.Create, FileAccess.Write))
+				dout = new MBinaryWriter(new FileStream(sp, FileMode.Create, FileAccess.Write));
 				// dout.Write(file signature)
 				dout.Write(Encoding.GetEncoding(1252).GetBytes("Relatives©A.Pritator-1998"));
 				// dout.Write((byte) 5)
@@ -3813,14 +3814,14 @@ namespace TelnoRia {
 				sb.Append("<table width=\"100%\" border=0><tr><td valign=top nowrap style='padding-left: ")
 				// .Append(rec.lev * 20)
 				.Append(rec.lev * 20)
-				// .Append("pt'><b>").Append(rec.tmpl.def).Append(":</b></td><td valign=top width=\"100%\">")
-				.Append("pt'><b>").Append(rec.tmpl.def).Append(":</b></td><td valign=top width=\"100%\">");
+				// .Append("pt'><b>").Append(U.HtmlClean(rec.tmpl.def)).Append(":</b></td><td valign=top width=\"100%\">")
+				.Append("pt'><b>").Append(U.HtmlClean(rec.tmpl.def)).Append(":</b></td><td valign=top width=\"100%\">");
 				// if rec.val != null
 				if (rec.val != null) {
 					// if rec.tag.Equals("FILE") && rec.parent.tag.Equals("OBJE")
 					if (rec.tag.Equals("FILE") && rec.parent.tag.Equals("OBJE")) {
-						// sb.Append("<a href=\"").Append(findLinkFile(mdirs, rec.val, asFile)).Append("\">").Append(rec.val).Append("</a>")
-						sb.Append("<a href=\"").Append(findLinkFile(mdirs, rec.val, asFile)).Append("\">").Append(rec.val).Append("</a>");
+						// sb.Append("<a href=\"").Append(U.HtmlClean(findLinkFile(mdirs, rec.val, asFile))).Append("\">").Append(U.HtmlClean(rec.val)).Append("</a>")
+						sb.Append("<a href=\"").Append(U.HtmlClean(findLinkFile(mdirs, rec.val, asFile))).Append("\">").Append(U.HtmlClean(rec.val)).Append("</a>");
 					// else
 					} else {
 						// sb.Append(U.HtmlClean(rec.val))
@@ -3857,8 +3858,8 @@ namespace TelnoRia {
 						// if asFile then sb.Append("<a href=").Append(id).Append(".html>") else sb.Append("<a href=\"#").Append(id).Append("\">")
 						if (asFile) sb.Append("<a href=").Append(id).Append(".html>"); else sb.Append("<a href=\"#").Append(id).Append("\">");
 					}
-					// sb.Append(val)
-					sb.Append(val);
+					// sb.Append(U.HtmlClean(val))
+					sb.Append(U.HtmlClean(val));
 					// if includes then sb.Append("</a>")
 					if (includes) sb.Append("</a>");
 				// else
@@ -3919,8 +3920,8 @@ namespace TelnoRia {
 				sb.Append("<tr><td>").Append(k+1).Append(")</td><td>").Append(U.HtmlClean(link[1])).Append("</td></tr>") // link tag
 				// .Append("<tr><td>&nbsp;</td><td>").Append("<a href=\"") // link value
 				.Append("<tr><td>&nbsp;</td><td>").Append("<a href=\""); // link value
-				// sb.Append(findLinkFile(mdirs, lnk[2], dirUp)).Append("\" TARGET=\"_blank\">").Append(lnk[2]).Append("</a>").Append("</td></tr>") // link value
-				sb.Append(findLinkFile(mdirs, link[2], dirUp)).Append("\" TARGET=\"_blank\">").Append(link[2]).Append("</a>").Append("</td></tr>"); // link value
+				// sb.Append(U.HtmlClean(findLinkFile(mdirs, lnk[2], dirUp))).Append("\" TARGET=\"_blank\">").Append(U.HtmlClean(lnk[2])).Append("</a>").Append("</td></tr>") // link value
+				sb.Append(U.HtmlClean(findLinkFile(mdirs, link[2], dirUp))).Append("\" TARGET=\"_blank\">").Append(U.HtmlClean(link[2])).Append("</a>").Append("</td></tr>"); // link value
 				// if lnk[3].Length > 0: sb.Append("<tr><td>&nbsp;</td><td>").Append(U.HtmlClean(lnk[3])).Append("</td></tr>") // link note
 				if (link[3].Length > 0) sb.Append("<tr><td>&nbsp;</td><td>").Append(U.HtmlClean(link[3])).Append("</td></tr>"); // link note
 			}

@@ -90,6 +90,23 @@ namespace TelnoRia.Tests {
 			Assert.Equal(e.id, rel.fams[e.getRef("FAMS")].getRef("HUSB"));
 		}
 
+		// Copy of Erik alone leaves his family out; the copied note's links to that family and to
+		// Maria go with it, and its link to Erik gets his copy's id.
+		[Fact]
+		public void CopiedNoteLinksFollowTheCopiedPersons() {
+			Relatives rel = tree();
+			Record n = new Record(null, "N1", "NOTE", null, "About the Lund family");
+			n.add("_FAM", "F1", null);
+			n.add("_PER", "I2", null);
+			n.add("_PER", "I1", null);
+			rel.records.Add("N1", n);
+			rel.pers["I1"].add("NOTE", "N1", null);
+			ThreeOne d = new FullSelection(rel, rel.pers["I1"]).getData();
+			Assert.Empty(d.families);
+			Assert.Equal(new[] { "P1" }, d.persons.Keys);
+			Assert.Equal(new[] { "_PER P1" }, d.records["N1"].recs.Select(r => r.tag + " " + r.rfr));
+		}
+
 		// The tree pop-up's Cut takes one person out of the tree and Paste puts it back at the
 		// clicked point as a new person without the family links.
 		[Fact]

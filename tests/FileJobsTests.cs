@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace TelnoRia.Tests {
@@ -45,6 +46,57 @@ namespace TelnoRia.Tests {
 
 		static string TempDir() {
 			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+		}
+
+		// File › Export › HTML of everything into dir/tree.html, as its Export button leaves it
+		// for the writer thread.
+		static ExportHtml html(Relatives rel, string dir, bool oneFile) {
+			ExportHtml x = (ExportHtml) FormatterServices.GetUninitializedObject(typeof(ExportHtml));
+			TestTree.set(x, "rel", rel);
+			x.dirName = dir;
+			x.fileName = "tree";
+			x.encoding = "utf-8";
+			x.oneFile = oneFile;
+			x.infoAll = true;
+			x.mdirs = rel.head.getVals("_MDIR");
+			x.progress = new Progress(rel);
+			Assert.NotEqual(IntPtr.Zero, x.progress.Handle); // run() waits for it
+			return x;
+		}
+
+		// Opens the export dialog of job and, from timers in the message loops, does what a user
+		// does: types a submitter's name and clicks Export; a save dialog that then comes up is
+		// read for the file name it suggests and cancelled, and Export is clicked once more.
+		// Returns that name, or what a click threw.
+		static object export(Action job) {
+			object got = null;
+			bool asked = false;
+			System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
+			System.Windows.Forms.Timer save = new System.Windows.Forms.Timer { Interval = 100 };
+			user.Tick += (s, e) => {
+				user.Stop();
+				Form f = Application.OpenForms.Cast<Form>().Single(d => d is ExpGedDialog || d is ExportHtml);
+				if (f is ExpGedDialog g && g.tfSubm != null) g.tfSubm.Text = "Anna Berg";
+				for (int i = 0; i < 2 && (i == 0 || asked) && !(got is Exception); i++)
+					try { TestTree.call(f, "button_Click", TestTree.get(f, "bOk"), null); } catch (Exception x) { got = x.InnerException; }
+				f.Close();
+			};
+			save.Tick += (s, e) => {
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(d => d.Modal && !(d is ExpGedDialog || d is ExportHtml)).ToArray()) {
+					got = named(f)?.Text ?? got;
+					asked = true;
+					f.Close();
+				}
+			};
+			user.Start();
+			save.Start();
+			try { job(); } finally { user.Dispose(); save.Dispose(); }
+			return got;
+		}
+
+		static Control named(Control c) {
+			if ((c is ComboBox || c is TextBox) && (c.Text.EndsWith(".ged") || c.Text.EndsWith(".html"))) return c;
+			return c.Controls.Cast<Control>().Select(named).FirstOrDefault(n => n != null);
 		}
 
 		// File › Open with an http:// address: FileLoader.load fetches the file behind its modal
@@ -103,21 +155,66 @@ namespace TelnoRia.Tests {
 			}
 		}
 
+		// File › Export › GEDCOM and HTML of a tree imported from a file without an extension
+		// suggest its name with theirs, again after the save dialog was cancelled.
+		[Fact]
+		public void ExportsOfAFileWithoutExtensionSuggestItsName() {
+			Relatives rel = Tree();
+			rel.fileName = "family";
+			Assert.Equal("family.ged", export(() => new ExpGedDialog(rel, null)));
+			Assert.Equal("family.html", export(() => new ExportHtml(rel)));
+		}
+
+		// File › Export › GEDCOM when the header points to a submitter record that the tree does
+		// not hold: the typed name goes out in a submitter record with the header's id.
+		[Fact]
+		public void GedcomWithMissingSubmitterRecordNamesIt() {
+			Relatives rel = Tree();
+			rel.head.add("SUBM", "U9", null);
+			string fn = Path.GetTempFileName();
+			try {
+				Assert.Null(export(() => new ExpGedDialog(rel, fn)));
+				string[] ged = File.ReadAllLines(fn);
+				Assert.Contains("1 SUBM @U9@", ged);
+				Assert.Equal("1 NAME Anna Berg", ged[Array.IndexOf(ged, "0 @U9@ SUBM") + 1]);
+			} finally {
+				File.Delete(fn);
+			}
+		}
+
+		// File › Export › HTML of a tree whose tag label, media file and name hold markup: the
+		// page shows them as text.
+		[Fact]
+		public void HtmlShowsMarkupInValuesAsText() {
+			Relatives rel = Tree();
+			Person anna = rel.pers["I1"];
+			anna.add("_HOBBY", null, "chess").tmpl.def = "<i>Hobby</i>";
+			anna.get("OBJE").get("FILE").val = "<b>anna</b>.png";
+			rel.pers["I2"].get("NAME").val = "Olof <Ole> /Berg/";
+			rel.pers["I2"].update(1);
+			string dir = TempDir();
+			ExportHtml x = html(rel, dir, true);
+			try {
+				x.run();
+				string page = File.ReadAllText(Path.Combine(dir, "tree.html"));
+				Assert.Contains("&lt;i&gt;Hobby&lt;/i&gt;", page);
+				Assert.Contains("&lt;b&gt;anna&lt;/b&gt;.png", page);
+				Assert.Contains("Olof &lt;Ole&gt;", page);
+				Assert.DoesNotContain("<i>", page);
+				Assert.DoesNotContain("<b>anna", page);
+				Assert.DoesNotContain("<Ole>", page);
+			} finally {
+				Directory.Delete(dir, true);
+			}
+		}
+
 		// File › Export › HTML, many files: a page per person, family and record, holding the
 		// note and the link.
 		[Fact]
 		public void HtmlInManyFilesWritesEveryPage() {
 			Relatives rel = Tree();
-			ExportHtml x = (ExportHtml) FormatterServices.GetUninitializedObject(typeof(ExportHtml));
 			string dir = TempDir();
-			TestTree.set(x, "rel", rel);
-			x.dirName = dir;
-			x.fileName = "tree";
-			x.encoding = "utf-8";
-			x.infoAll = true;
-			x.mdirs = rel.head.getVals("_MDIR");
-			x.progress = new Progress(rel);
-			Assert.NotEqual(IntPtr.Zero, x.progress.Handle); // run() waits for it
+			ExportHtml x = html(rel, dir, false);
 			try {
 				x.run();
 				string main = File.ReadAllText(Path.Combine(dir, "tree.html"));

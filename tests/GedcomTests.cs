@@ -40,5 +40,36 @@ namespace TelnoRia.Tests {
 				File.Delete(fn);
 			}
 		}
+
+		// File › Import of text written as a file, read in enc, with "Remove empty elements" as
+		// given.
+		static GedcomReader import(string text, string enc, bool remEmpty) {
+			string fn = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ged");
+			File.WriteAllText(fn, text);
+			try {
+				return new GedcomReader(TestTree.Main(), fn, enc, false, false, false, remEmpty, null);
+			} finally {
+				File.Delete(fn);
+			}
+		}
+
+		// An ANSEL file whose last line, a CONC continuation, has no line break after it.
+		[Fact]
+		public void AnselLastLineWithoutLineBreakIsRead() {
+			GedcomReader rgr = import("0 HEAD\r\n1 CHAR ANSEL\r\n0 @I1@ INDI\r\n1 NAME Anna /Berg/\r\n1 NOTE First part\r\n2 CONC  and the end", "ANSEL", false);
+			Assert.Null(rgr.error);
+			Assert.Equal("First part and the end", rgr.pers["I1"].getVal("NOTE"));
+		}
+
+		// "Remove empty elements": a birth with a value and two empty lines under it keeps its
+		// value and loses the lines.
+		[Fact]
+		public void EmptyLinesUnderAValueAreRemoved() {
+			GedcomReader rgr = import("0 HEAD\n1 CHAR UTF-8\n0 @I1@ INDI\n1 NAME Karin /Berg/\n1 BIRT Y\n2 DATE\n2 PLAC\n0 TRLR\n", "UTF-8", true);
+			Assert.Null(rgr.error);
+			Record b = rgr.pers["I1"].get("BIRT");
+			Assert.Equal("Y", b.val);
+			Assert.Null(b.recs);
+		}
 	}
 }

@@ -31,5 +31,28 @@ namespace TelnoRia.Tests {
 			Assert.Equal("I2", back.fams["F1"].getRef("HUSB"));
 			Assert.Equal(rel.head.getVal("DEST"), back.head.getVal("DEST"));
 		}
+
+		// A person id longer than the 255 bytes its length byte can tell is written cut there, so
+		// the person and the family after it read back as saveFile wrote them.
+		[Fact]
+		public void LongIdKeepsTheFileReadable() {
+			TestTree.Main();
+			string id = new string('X', 300);
+			Person a = new Person(id, 100, 80);
+			a.add("NAME", null, "Long /Id/");
+			a.add("FAMS", "F1", null);
+			Family f = new Family("F1");
+			f.add("HUSB", id, null);
+			MemoryStream ms = new MemoryStream();
+			MBinaryWriter w = new MBinaryWriter(ms);
+			a.write(w);
+			f.write(w);
+			ms.Position = 0;
+			MBinaryReader r = new MBinaryReader(ms);
+			Person back = Person.read(r);
+			Assert.Equal(id.Substring(0, 255), back.id);
+			Assert.Equal("Long /Id/", back.getVal("NAME"));
+			Assert.Equal(back.id, Family.read(r).getRef("HUSB"));
+		}
 	}
 }
