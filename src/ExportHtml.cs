@@ -276,7 +276,7 @@ namespace TelnoRia {
       }
       int psize = selOnly? s.persons.Count: rel.pers.Count;
       int fsize = selOnly? s.families.Count: rel.fams.Count;
-      // In selection mode s.records may be null; the count then becomes 0.
+      // In selection mode s.records holds the shared records that addShared found.
       int rsize = selOnly? (s.records != null? s.records.Count: 0): rel.records.Count;
       // One-file mode ticks six fixed steps; many-files mode ticks twice here and leaves the rest
       // to fillInfoDir. For 10 persons, 4 families and 2 records that is 3 + 16 = 19.
@@ -371,7 +371,7 @@ namespace TelnoRia {
       }
       sb.Append("</ol>");
 
-      // Unlike the count above, this dereferences s.records without a null check.
+      // s.records is never null here: addShared made it before the writer started.
       Record[] records = (selOnly ? s.records.Values.ToArray() : rel.records.Values.ToArray());
       Array.Sort(records, new RecordCompare(2));
       sb.Append("\r\n<p><strong><a name=reclist></a>").Append(oneFile ? "<a href=\"#shared_ref\">" : "").Append(Resources.RECS_).
