@@ -248,6 +248,8 @@ namespace TelnoRia {
 
     private void button_Click(object btn, EventArgs e) {
       if (btn == bOk) {
+        // The submitter to write is worked out afresh at each click; the field keeps the header's.
+        Record subm = this.subm;
         if (cbSubm != null && cbSubm.Checked) {
           string nm = tfSubm.Text.Trim();
           if (subm == null) {
@@ -284,10 +286,9 @@ namespace TelnoRia {
             (cbSel.Checked ? "_selection" : "") + ".ged";
           if (rel.fileDir != null) dlg.InitialDirectory = rel.fileDir;
           // If the save dialog is cancelled, this returns without closing, so the export dialog
-          // stays open; subm is again the header's, as the next click expects.
+          // stays open.
           if (dlg.ShowDialog(this) != DialogResult.OK) {
             dlg.Dispose();
-            subm = rel.head.get("SUBM");
             return;
           }
           fileName = dlg.FileName;

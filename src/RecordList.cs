@@ -138,15 +138,19 @@ namespace TelnoRia
             Owner = rel;
             StartPosition = FormStartPosition.CenterParent;
             dicRecs = new Dictionary<object, Record>();
-            // Registers this form in the clipboard viewer chain, so WndProc hears of every
-            // clipboard change and can keep the Paste button current.
+        }
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // Registers each window of this form in the clipboard viewer chain, so WndProc hears
+            // of every clipboard change and can keep the Paste button current.
             nextViewer = U.SetClipboardViewer(Handle);
         }
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
             // 776 is WM_DRAWCLIPBOARD, sent to each window in the clipboard viewer chain
-            // registered in the constructor. Paste stays enabled only when the clipboard holds
+            // registered in OnHandleCreated. Paste stays enabled only when the clipboard holds
             // "Relatives" data that carries no persons. The message goes on to the next viewer.
             if (m.Msg == 776)
             {
@@ -193,12 +197,7 @@ namespace TelnoRia
         {
             // An owned form stays above its owner, so clearing Owner is what ends "always on top".
             Owner = cbOnTop.Checked ? rel : null;
-            if (Owner == null)
-            {
-                RecreateHandle(); // Mono hides a shown window whose Owner is cleared
-                // The new window takes the old one's place in the clipboard viewer chain.
-                nextViewer = U.SetClipboardViewer(Handle);
-            }
+            if (Owner == null) RecreateHandle(); // Mono hides a shown window whose Owner is cleared
         }
 
 
